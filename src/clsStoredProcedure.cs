@@ -32,7 +32,7 @@ public class clsStoredProcedure : IDisposable
 		set{ _nombre=value;}
 	}
 
-	public DataSet Execute(string nombre)
+	public DataSet exec(string nombre)
 	{
 		try
 		{
@@ -66,7 +66,7 @@ public class clsStoredProcedure : IDisposable
 		 
 	}
 
-    public string ExecStatement
+    public string sql
 	{
 		get
 		{
@@ -81,7 +81,7 @@ public class clsStoredProcedure : IDisposable
 		
 		try
 		{
-			SqlCommand comando = new SqlCommand(ExecStatement,_cnn);
+			SqlCommand comando = new SqlCommand(sql,_cnn);
             comando.CommandType = CommandType.Text;
 			comando.CommandTimeout=0;
 			SqlDataAdapter adaptador= new SqlDataAdapter();
@@ -107,7 +107,7 @@ public class clsStoredProcedure : IDisposable
        
 		
 			
-		SqlDataAdapter adaptador= new SqlDataAdapter(ExecStatement,_cnn);
+		SqlDataAdapter adaptador= new SqlDataAdapter(sql,_cnn);
 		adaptador.Fill(lods);
         adaptador.Dispose();
 			
@@ -225,44 +225,44 @@ public class clsStoredProcedure : IDisposable
 	{
 		public clsParams()
 		{ }
-		public void Add(Object objeto)
+		public void add(Object objeto)
 		{
 			if(objeto == null)
-				Add();
+				add();
 			else
-				Add(objeto.ToString());
+				add(objeto.ToString());
 
 		}
-		public void Add(string cadena)
+		public void add(string cadena)
 		{
 			if(cadena == null)
 			{
-				Add();
+				add();
 				return;
 			}
 			List.Add(string.Format("'{0}'",cadena.Replace("'","''")));
 		}
 
-        public void Add(Int64 numero)
+        public void add(Int64 numero)
 		{
 			List.Add(numero.ToString());
 		}
 
-		public void  Add(DateTime fecha)
+		public void  add(DateTime fecha)
 		{
 			List.Add(string.Format("{0:yyyyMMdd}",fecha));
 		}
-		public void Add()
+		public void add()
 		{
 			List.Add("NULL");
 		}
 
-		public void Add(double numero)
+		public void add(double numero)
 		{
 			Thread.CurrentThread.CurrentCulture  = new CultureInfo("en-US");
 			List.Add(numero.ToString());
 		}
-		public void Add(decimal numero)
+		public void add(decimal numero)
 		{
 			Thread.CurrentThread.CurrentCulture  = new CultureInfo("en-US");
 			List.Add(numero.ToString());		 

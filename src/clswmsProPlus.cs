@@ -158,7 +158,7 @@ namespace wmsProPlus
             try
             {
                 string cPath = ruta_inicial;
-                cPath = cPath + "\\" + carpeta_archivos + "\\";
+                cPath = cPath + Path.DirectorySeparatorChar + carpeta_archivos + Path.DirectorySeparatorChar;
 
                 if (!Directory.Exists(cPath))
                 {
@@ -215,7 +215,7 @@ namespace wmsProPlus
             try
             {
                 string cPath = ruta_inicial;
-                cPath = cPath + "\\" + carpeta_archivos + "\\";
+                cPath = cPath + Path.DirectorySeparatorChar + carpeta_archivos + Path.DirectorySeparatorChar;
 
                 if (!Directory.Exists(cPath))
                 {
@@ -272,7 +272,7 @@ namespace wmsProPlus
             try
             {
                 string cPath = ruta_inicial;
-                cPath = cPath + "\\" + carpeta_archivos + "\\";
+                cPath = cPath + Path.DirectorySeparatorChar + carpeta_archivos + Path.DirectorySeparatorChar;
 
                 if (!Directory.Exists(cPath))
                 {

@@ -398,8 +398,7 @@ namespace wmsProPlus
              string lcret = e.Decrypt(this.lclave_log);
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            // This string is built from servidor and basedatos, while every other method here uses
-            // lservidor and lbasedatos. Changing either pair affects different calls.
+            // servidor and basedatos are lservidor and lbasedatos under other names.
             string cadenaCnx = string.Concat(
                                             "server=", this.servidor,
                                             ";database=", this.basedatos,

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
-using clsWMSProPlusSL.sqlConnection;
 namespace wmsProPlus
 {
     public partial class dllWMSProPlus

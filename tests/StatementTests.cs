@@ -1,0 +1,41 @@
+using System.Data;
+using System.Globalization;
+using System.Threading;
+using Xunit;
+
+namespace wmsProPlus.Tests
+{
+    public class StatementTests
+    {
+        // Job 4: positional values quoted and typed, the EXEC text, a DataSet as compact XML.
+        [Fact]
+        public void Job4_StatementAndXmlHelpers()
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            var sp = new clsStoredProcedure(null);
+            sp.parametros.add("O'Brien");
+            sp.parametros.add((string)null);
+            sp.parametros.add(-7);
+            sp.parametros.add(12.5m);
+            sp.parametros.add(true);
+            sp.parametros.add();
+            sp.nombre = "Prueba_pUP";
+            Assert.Equal("EXEC Prueba_pUP 'O''Brien', NULL, -7, 12.5, 'True', NULL;\n\r", sp.sql);
+            sp.reset();
+            Assert.Equal("EXEC *<>*;\n\r", sp.sql);
+
+            var ds = new DataSet("Res");
+            var dt = ds.Tables.Add("T");
+            dt.Columns.Add("Id", typeof(int));
+            dt.Columns.Add("Nom");
+            dt.Rows.Add(1, "a\"<b>");
+            dt.Rows.Add(2, null);
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"2\"><r1 Id=\"1\" Nom=\"ab\"/><r2 Id=\"2\" Nom=\"\"/></T></Res>",
+                clsStoredProcedure.DataSetToXml(ds));
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"1\"><r1 Id=\"1\" Nom=\"ab\"/></T></Res>",
+                clsStoredProcedure.dsaxmlTOP1(ds));
+            dt.Rows.Clear();
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"0\"></T></Res>", clsStoredProcedure.dsaxmlTOP1(ds));
+        }
+    }
+}
