@@ -17,7 +17,7 @@ namespace wmsProPlus.Tests
         static readonly Lazy<SqlServerStandIn> server = new Lazy<SqlServerStandIn>(() =>
         {
             var settings = new dllWMSProPlus();
-            File.Delete(Journal);
+            File.WriteAllText(Journal, "");
             return new SqlServerStandIn(0, settings.lusuario_log, new Security.Cipher().Decrypt(settings.lclave_log), Journal);
         });
 
@@ -34,7 +34,7 @@ namespace wmsProPlus.Tests
         // Runs call and gives back the journal entries that it added: [number, name, values...].
         public static List<JArray> Calls(Action call)
         {
-            int before = File.Exists(Journal) ? File.ReadAllLines(Journal).Length : 0;
+            int before = File.ReadAllLines(Journal).Length;
             call();
             return File.ReadAllLines(Journal).Skip(before).Select(JArray.Parse).ToList();
         }
