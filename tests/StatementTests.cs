@@ -1,4 +1,5 @@
 using System.Data;
+using Microsoft.Data.SqlClient;
 using System.Globalization;
 using System.Threading;
 using Xunit;
@@ -36,6 +37,21 @@ namespace wmsProPlus.Tests
                 clsStoredProcedure.dsaxmlTOP1(ds));
             dt.Rows.Clear();
             Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"0\"></T></Res>", clsStoredProcedure.dsaxmlTOP1(ds));
+        }
+
+        // exec and exec2 both send the EXEC text and fill a DataSet named after the procedure.
+        [Fact]
+        public void ExecAndExec2RunTheStatement()
+        {
+            var dll = StandIn.Dll();
+            var conn = new SqlConnection("server=" + dll.lservidor + ";database=WMS;uid=wms;pwd=" + new Security.Cipher().Decrypt(dll.lclave_log) + ";Encrypt=False");
+            var sp = new clsStoredProcedure(conn);
+            sp.parametros.add(5);
+            sp.parametros.add("a,b;");
+            foreach (DataSet ds in new[] { sp.exec("Uno_pUP"), sp.exec2("Dos_pUP") })
+            {
+                Assert.Equal(new object[] { ds.DataSetName, 5L, "a,b;" }, ds.Tables[0].Rows[0].ItemArray[1..]);
+            }
         }
     }
 }
