@@ -137,13 +137,17 @@ public sealed class SqlServerStandIn
         return message.ToArray();
     }
 
-    static void Send(Stream stream, byte type, byte[] payload)
+    // A message in packets of at most PacketSize bytes, each break starting a new packet.
+    static void Send(Stream stream, byte type, byte[] payload, List<int> breaks = null)
     {
         byte id = 1;
         int offset = 0;
         do
         {
             int length = Math.Min(PacketSize - 8, payload.Length - offset);
+            int cut = breaks?.Find(b => b > offset && b < offset + length) ?? 0;
+            if (cut > 0)
+                length = cut - offset;
             bool last = offset + length == payload.Length;
             var packet = new byte[length + 8];
             packet[0] = type;
@@ -246,12 +250,12 @@ public sealed class SqlServerStandIn
             else if (value == null)
                 reply.U16(0xFFFF);
             else if (((string)value).Length > 4000)
-                reply.Bytes(BitConverter.GetBytes((ulong)((string)value).Length * 2)).U32((uint)((string)value).Length * 2).Bytes(Encoding.Unicode.GetBytes((string)value)).U32(0);
+                reply.Plp((string)value);
             else
                 reply.U16(((string)value).Length * 2).Bytes(Encoding.Unicode.GetBytes((string)value));
         }
         reply.Done(0x0010, 0xC1, 1);
-        Send(stream, 0x04, reply.ToArray());
+        Send(stream, 0x04, reply.ToArray(), reply.Breaks);
     }
 
     // The values of an EXEC: 'text' (with '' for a quote), NULL, numbers; null when the text is
@@ -374,6 +378,10 @@ public sealed class SqlServerStandIn
     sealed class Tokens
     {
         readonly MemoryStream bytes = new MemoryStream();
+        public readonly List<int> Breaks = new List<int>();
+
+        // What is left of the packet that the next byte goes into.
+        int Room => PacketSize - 8 - ((int)bytes.Length - (Breaks.Count > 0 ? Breaks[^1] : 0)) % (PacketSize - 8);
 
         public Tokens Byte(byte value) { bytes.WriteByte(value); return this; }
         public Tokens Bytes(params byte[] values) { bytes.Write(values); return this; }
@@ -381,6 +389,28 @@ public sealed class SqlServerStandIn
         public Tokens U32(uint value) => Bytes(BitConverter.GetBytes(value));
         public Tokens BVarChar(string text) => Byte((byte)text.Length).Bytes(Encoding.Unicode.GetBytes(text));
         public Tokens UsVarChar(string text) => U16(text.Length).Bytes(Encoding.Unicode.GetBytes(text));
+
+        // nvarchar(max) text in PLP form: the length, chunks, then 0. SqlClient fails on a length
+        // or a character that is split between two packets, so each goes where it fits whole.
+        public Tokens Plp(string text)
+        {
+            byte[] data = Encoding.Unicode.GetBytes(text);
+            Fit(8).Bytes(BitConverter.GetBytes((ulong)data.Length));
+            for (int at = 0; at < data.Length; )
+            {
+                int length = Math.Min(data.Length - at, (Fit(6).Room - 4) & ~1);
+                U32((uint)length).Bytes(data[at..(at + length)]);
+                at += length;
+            }
+            return Fit(4).U32(0);
+        }
+
+        Tokens Fit(int size)
+        {
+            if (Room < size)
+                Breaks.Add((int)bytes.Length);
+            return this;
+        }
 
         public void Error(int number, byte severity, string message)
         {
