@@ -44,7 +44,7 @@ namespace wmsProPlus.Tests
         public void ExecAndExec2RunTheStatement()
         {
             var dll = StandIn.Dll();
-            var conn = new SqlConnection("server=" + dll.lservidor + ";database=WMS;uid=wms;pwd=" + new Security.Cipher().Decrypt(dll.lclave_log) + ";Encrypt=False");
+            var conn = new SqlConnection("server=" + dll.lservidor + ";database=" + dll.lbasedatos + ";uid=" + dll.lusuario_log + ";pwd=" + new Security.Cipher().Decrypt(dll.lclave_log) + ";Encrypt=False");
             var sp = new clsStoredProcedure(conn);
             sp.parametros.add(5);
             sp.parametros.add("a,b;");
