@@ -148,9 +148,10 @@ public class clsStoredProcedure : IDisposable
 				for(int j=0; j< threshold;j++)
 				{
 					string val = dr[j].ToString();
-					val = val.Replace("\"","");
-					val = val.Replace("<",""); 
-					val = val.Replace(">","");
+					val = val.Replace("&","&amp;");
+					val = val.Replace("\"","&quot;");
+					val = val.Replace("<","&lt;"); 
+					val = val.Replace(">","&gt;");
 					sb.AppendFormat(" {0:s}=\"{1:s}\"",dt.Columns[j].ColumnName, val);
 				}
 				sb.AppendFormat("/>"); 
@@ -182,9 +183,10 @@ public class clsStoredProcedure : IDisposable
 					for(int j=0; j< dt.Columns.Count;j++)
 					{
 						string val = dr[j].ToString();
-						val = val.Replace("\"","");
-						val = val.Replace("<",""); 
-						val = val.Replace(">","");
+						val = val.Replace("&","&amp;");
+						val = val.Replace("\"","&quot;");
+						val = val.Replace("<","&lt;"); 
+						val = val.Replace(">","&gt;");
 						sb.AppendFormat(" {0:s}=\"{1:s}\"",dt.Columns[j].ColumnName, val);
 					}
 				sb.AppendFormat("/>");
@@ -250,7 +252,7 @@ public class clsStoredProcedure : IDisposable
 
 		public void  add(DateTime fecha)
 		{
-			List.Add(string.Format("{0:yyyyMMdd}",fecha));
+			List.Add(string.Format("'{0:yyyyMMdd}'",fecha));
 		}
 		public void add()
 		{
@@ -259,13 +261,11 @@ public class clsStoredProcedure : IDisposable
 
 		public void add(double numero)
 		{
-			Thread.CurrentThread.CurrentCulture  = new CultureInfo("en-US");
-			List.Add(numero.ToString());
+			List.Add(numero.ToString(new CultureInfo("en-US")));
 		}
 		public void add(decimal numero)
 		{
-			Thread.CurrentThread.CurrentCulture  = new CultureInfo("en-US");
-			List.Add(numero.ToString());		 
+			List.Add(numero.ToString(new CultureInfo("en-US")));		 
 		}
 
 

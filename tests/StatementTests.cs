@@ -20,8 +20,9 @@ namespace wmsProPlus.Tests
             sp.parametros.add(12.5m);
             sp.parametros.add(true);
             sp.parametros.add();
+            sp.parametros.add(new System.DateTime(2026, 12, 13));
             sp.nombre = "Prueba_pUP";
-            Assert.Equal("EXEC Prueba_pUP 'O''Brien', NULL, -7, 12.5, 'True', NULL;\n\r", sp.sql);
+            Assert.Equal("EXEC Prueba_pUP 'O''Brien', NULL, -7, 12.5, 'True', NULL, '20261213';\n\r", sp.sql);
             sp.reset();
             Assert.Equal("EXEC *<>*;\n\r", sp.sql);
 
@@ -29,11 +30,11 @@ namespace wmsProPlus.Tests
             var dt = ds.Tables.Add("T");
             dt.Columns.Add("Id", typeof(int));
             dt.Columns.Add("Nom");
-            dt.Rows.Add(1, "a\"<b>");
+            dt.Rows.Add(1, "a&\"<b>");
             dt.Rows.Add(2, null);
-            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"2\"><r1 Id=\"1\" Nom=\"ab\"/><r2 Id=\"2\" Nom=\"\"/></T></Res>",
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"2\"><r1 Id=\"1\" Nom=\"a&amp;&quot;&lt;b&gt;\"/><r2 Id=\"2\" Nom=\"\"/></T></Res>",
                 clsStoredProcedure.DataSetToXml(ds));
-            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"1\"><r1 Id=\"1\" Nom=\"ab\"/></T></Res>",
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"1\"><r1 Id=\"1\" Nom=\"a&amp;&quot;&lt;b&gt;\"/></T></Res>",
                 clsStoredProcedure.dsaxmlTOP1(ds));
             dt.Rows.Clear();
             Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\" ?><Res t=\"1\"><T r=\"0\"></T></Res>", clsStoredProcedure.dsaxmlTOP1(ds));
