@@ -24,7 +24,7 @@ namespace wmsProPlus
             SqlConnection Conn = new SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(Conn);
 
-            string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=False; TrustServerCertificate=True";
+            string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=True; TrustServerCertificate=False";
             int lBit_Encriptar = 0;
 
             if (cEncriptar == "SI")
@@ -75,7 +75,7 @@ namespace wmsProPlus
             SqlConnection Conn = new SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(Conn);
 
-            string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=False; TrustServerCertificate=True";
+            string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=True; TrustServerCertificate=False";
             int lBit_Encriptar = 0;
 
             if (cEncriptar == "SI")
@@ -124,7 +124,7 @@ namespace wmsProPlus
             SqlConnection Conn = new SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(Conn);
 
-            string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=False; TrustServerCertificate=True";
+            string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=True; TrustServerCertificate=False";
             
             try
             {
@@ -173,7 +173,7 @@ namespace wmsProPlus
                     try
                     {
                         StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
-                        string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}", DateTime.Now);
+                        string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                         string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", lComando, "-->", Grabacion);
                         Trace.WriteLine(lGrabar);
                         Trace.Close();
@@ -191,7 +191,7 @@ namespace wmsProPlus
                     string lFile_Trace;
                     lFile_Trace = ruta_archivos + archivo_error;
                     StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
-                    string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}", DateTime.Now);
+                    string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                     string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", ex.Message, "-->", Grabacion);
                     Trace.WriteLine(lGrabar);
                     Trace.Close();
@@ -230,7 +230,7 @@ namespace wmsProPlus
                     try
                     {
                         StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
-                        string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}", DateTime.Now);
+                        string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                         string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", lComando, "-->", Grabacion);
                         Trace.WriteLine(lGrabar);
                         Trace.Close();
@@ -248,7 +248,7 @@ namespace wmsProPlus
                     string lFile_Trace;
                     lFile_Trace = ruta_archivos + archivo_error;
                     StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
-                    string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}", DateTime.Now);
+                    string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                     string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", ex.Message, "-->", Grabacion);
                     Trace.WriteLine(lGrabar);
                     Trace.Close();
@@ -286,7 +286,7 @@ namespace wmsProPlus
                     try
                     {
                         StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
-                        Trace.WriteLine(string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}" + "\t" + "{1}", DateTime.Now, pError));
+                        Trace.WriteLine(string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}" + "\t" + "{1}", DateTime.Now, pError));
                         Trace.Close();
                         Trace = null;
                     }
@@ -302,7 +302,7 @@ namespace wmsProPlus
                     string lFile_Trace;
                     lFile_Trace = ruta_archivos + archivo_error;
                     StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
-                    string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}", DateTime.Now);
+                    string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                     string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", ex.Message, "-->", Grabacion);
                     Trace.WriteLine(lGrabar);
                     Trace.Close();

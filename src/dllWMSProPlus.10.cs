@@ -32,7 +32,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -131,7 +131,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -204,7 +204,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -282,7 +282,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -357,7 +357,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -436,7 +436,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -525,7 +525,7 @@ namespace wmsProPlus
 
             // This string.Format form builds the same connection string as the concatenation used
             // in the methods above. Keep both forms in step if any keyword changes.
-            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=False; TrustServerCertificate=True", lservidor, lbasedatos, lusuario_log, psswd);
+            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=True; TrustServerCertificate=False", lservidor, lbasedatos, lusuario_log, psswd);
 
             try
             {
@@ -589,7 +589,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=False; TrustServerCertificate=True", lservidor, lbasedatos, lusuario_log, psswd);
+            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=True; TrustServerCertificate=False", lservidor, lbasedatos, lusuario_log, psswd);
 
             try
             {
@@ -652,7 +652,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=False; TrustServerCertificate=True", lservidor, lbasedatos, lusuario_log, psswd);
+            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=True; TrustServerCertificate=False", lservidor, lbasedatos, lusuario_log, psswd);
 
             try
             {
@@ -716,7 +716,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=False; TrustServerCertificate=True", lservidor, lbasedatos, lusuario_log, psswd);
+            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=True; TrustServerCertificate=False", lservidor, lbasedatos, lusuario_log, psswd);
 
             try
             {
@@ -783,7 +783,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=False; TrustServerCertificate=True", lservidor, lbasedatos, lusuario_log, psswd);
+            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=True; TrustServerCertificate=False", lservidor, lbasedatos, lusuario_log, psswd);
 
             try
             {
@@ -846,7 +846,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=False; TrustServerCertificate=True", lservidor, lbasedatos, lusuario_log, psswd);
+            string conexionLocal = string.Format("server={0};database={1};uid={2};pwd={3};Encrypt=True; TrustServerCertificate=False", lservidor, lbasedatos, lusuario_log, psswd);
 
             try
             {
@@ -911,7 +911,7 @@ namespace wmsProPlus
             Security.Cipher desen = new Security.Cipher();
             string psswd = desen.Decrypt(lclave_log);
 
-            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=False; TrustServerCertificate=True";
+            string conexionLocal = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + psswd + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {

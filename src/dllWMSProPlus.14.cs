@@ -24,7 +24,7 @@ namespace wmsProPlus
             string clave = dA.Decrypt(lclave_log);
             // The connection string is built outside the try. An exception from Decrypt therefore
             // escapes to the caller and skips the ERROR[...] return and all logging.
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -90,7 +90,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -132,7 +132,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -177,7 +177,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -217,7 +217,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -254,7 +254,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -298,7 +298,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -336,7 +336,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -372,7 +372,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -408,7 +408,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -445,7 +445,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -484,7 +484,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -511,8 +511,8 @@ namespace wmsProPlus
         }
 		
 		/// <summary>
-		/// pClaveLogin is sent to the procedure and so also appears in cspexec.sql, which both
-		/// traces store.
+		/// pClaveLogin is sent to the procedure; the command text that both traces store shows it
+		/// masked.
 		/// </summary>
 		public string AdministracionLogines_pUP(int Id_Usuario, int pAmbiente, string pUsuario, string pClave, int pId_Num_Aplicacion, String pNom_Equipo, int Id_Num_cnxSesion, String Forma_Base, string pLogin, string pClaveLogin)
         {
@@ -522,7 +522,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -533,6 +533,7 @@ namespace wmsProPlus
                 cspexec.parametros.add(pClaveLogin);
 
                 rsdataset = cspexec.exec("AdministracionLogines_pUP");
+                ((System.Collections.IList)cspexec.parametros)[2] = "'*****'";
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, cspexec.sql);
                 GrabaTrace(pUsuario, cspexec.sql, 1);
                 cnn.Close();
@@ -543,6 +544,7 @@ namespace wmsProPlus
             {
                 cerror = "ERROR[" + ex.Message + "]";
                 if (cnn.State == ConnectionState.Open) cnn.Close();
+                if (cspexec.parametros.Count > 2) ((System.Collections.IList)cspexec.parametros)[2] = "'*****'";
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, cspexec.sql, true, cerror);
                 GrabaTrace(pUsuario, cspexec.sql, 1, true, cerror);
                 GrabaError(cerror);
@@ -562,7 +564,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;
@@ -600,7 +602,7 @@ namespace wmsProPlus
             clsStoredProcedure cspexec = new clsStoredProcedure(cnn);
             Security.Cipher dA = new Security.Cipher();
             string clave = dA.Decrypt(lclave_log);
-            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string connectString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = connectString;

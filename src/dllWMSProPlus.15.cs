@@ -27,7 +27,7 @@ namespace wmsProPlus
             // Every call builds its own connection from the same fields. SqlClient pools
             // connections by exact connection string, so repeated calls reuse pooled connections
             // as long as this text stays identical.
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -105,7 +105,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -149,7 +149,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -194,7 +194,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -239,7 +239,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -283,7 +283,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -329,7 +329,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -384,7 +384,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -436,7 +436,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -488,7 +488,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -532,7 +532,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -576,7 +576,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -623,7 +623,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -669,7 +669,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -715,7 +715,7 @@ namespace wmsProPlus
             clsStoredProcedure CmdSql = new clsStoredProcedure(cnn);
             Cipher cifrado = new Cipher();
             string pass = cifrado.Decrypt(lclave_log);
-            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadena1 = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {

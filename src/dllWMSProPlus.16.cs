@@ -22,7 +22,7 @@ namespace wmsProPlus
 			string value = cipher.Decrypt(lclave_log);
 			// The connection string is rebuilt on every call from the shared fields, so changes to
 			// lservidor, lbasedatos or the login take effect on the next call without any restart.
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -76,7 +76,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -118,7 +118,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -155,7 +155,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -195,7 +195,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -237,7 +237,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -274,7 +274,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -312,7 +312,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -359,7 +359,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -405,7 +405,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -445,7 +445,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -483,7 +483,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -520,7 +520,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -558,7 +558,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -596,7 +596,7 @@ namespace wmsProPlus
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
 			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=False; TrustServerCertificate=True";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;

@@ -32,7 +32,7 @@ namespace wmsProPlus
             // throws, the exception goes straight to the caller: there is no "ERROR[" string and
             // no trace or error record.
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -102,7 +102,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -152,7 +152,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -214,7 +214,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -263,7 +263,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -311,7 +311,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -359,7 +359,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -412,7 +412,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -460,7 +460,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -510,7 +510,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -555,7 +555,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -600,7 +600,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -645,7 +645,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -688,7 +688,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -735,7 +735,7 @@ namespace wmsProPlus
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
             string l_sCLAVE_BD = cipher.Decrypt(lclave_log);
-            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=False; TrustServerCertificate=True";
+            string l_sStringConnection = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + l_sCLAVE_BD + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {

@@ -30,7 +30,7 @@ public partial class dllWMSProPlus
         // Decrypting and building the connection string happen before the try. A failure here
         // reaches the caller as an exception, not as an "ERROR[...]" text, and nothing is logged.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -92,7 +92,7 @@ public partial class dllWMSProPlus
         // Runs outside the try. A decryption failure propagates to the caller instead of becoming
         // an "ERROR[...]" string.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -144,7 +144,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Built before the try. A failure here escapes as an exception and no trace is written.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -201,7 +201,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so a failure reaches the caller as an exception.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -264,7 +264,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try. Decryption errors surface as exceptions instead of "ERROR[...]".
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -326,7 +326,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so a failure escapes as an exception.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -387,7 +387,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try. Decryption failures are not converted to an error string.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -446,7 +446,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so failures here propagate as exceptions.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -519,7 +519,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try. A decryption failure escapes as an exception.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -590,7 +590,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so a failure is thrown to the caller.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -644,7 +644,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so failures escape as exceptions.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -701,7 +701,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so a failure propagates as an exception.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -761,7 +761,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try, so a failure escapes as an exception.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;
@@ -817,7 +817,7 @@ public partial class dllWMSProPlus
         Security.Cipher objS = new Security.Cipher();
         // Runs outside the try. A decryption failure is thrown to the caller.
         String sDescifre = objS.Decrypt(this.lclave_log);
-        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=False; TrustServerCertificate=False";
+        String sConStr = "server=" + this.lservidor + ";database=" + this.lbasedatos + ";uid=" + this.lusuario_log + ";pwd=" + sDescifre + ";Encrypt=True; TrustServerCertificate=False";
         try
         {
             cnEnlace.ConnectionString = sConStr;

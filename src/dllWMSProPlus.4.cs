@@ -28,7 +28,7 @@ namespace wmsProPlus
             // text the catch block returns.
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -113,7 +113,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -191,7 +191,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -260,7 +260,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -325,7 +325,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -396,7 +396,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -468,7 +468,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -540,7 +540,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -609,7 +609,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -675,7 +675,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -743,7 +743,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -809,7 +809,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -877,7 +877,7 @@ namespace wmsProPlus
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
-            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=False; TrustServerCertificate=True";
+            string cadenaconexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lpass + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {

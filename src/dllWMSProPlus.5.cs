@@ -45,7 +45,7 @@ namespace wmsProPlus
             // The connection string is built from class-level fields, so every call connects with
             // the same server, database and login, whatever the caller passes in.
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             // The decryption and the string building sit outside the try. An exception from
             // Decrypt therefore reaches the caller instead of coming back as an "ERROR[...]"
             // string.
@@ -125,7 +125,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -184,7 +184,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -240,7 +240,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -291,7 +291,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -349,7 +349,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -411,7 +411,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // GetXml is called inside the try. If pEmb is null, the NullReferenceException is
@@ -483,7 +483,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // A null pEmb makes this call throw, and the exception is returned as an error
@@ -543,7 +543,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -599,7 +599,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -650,7 +650,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -707,7 +707,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -762,7 +762,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -815,7 +815,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;
@@ -869,7 +869,7 @@ namespace wmsProPlus
             Security.Cipher objWMS = new Security.Cipher();
             string pClave_desencriptada = objWMS.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
-                     + ";Encrypt=False; TrustServerCertificate=True";
+                     + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cn.ConnectionString = lcadena_conexion;

@@ -30,7 +30,7 @@ namespace wmsProPlus
             // The connection string is rebuilt from the shared fields on every call, so a change
             // to lservidor, lbasedatos, lusuario_log or lclave_log takes effect on the next call
             // without any reset.
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -90,7 +90,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -134,7 +134,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -177,7 +177,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -222,7 +222,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -265,7 +265,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -307,7 +307,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -350,7 +350,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -394,7 +394,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // GetXml runs inside the try block, so a null oSel surfaces as an "ERROR[...]"
@@ -444,7 +444,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -488,7 +488,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -499,8 +499,8 @@ namespace wmsProPlus
                 SP.parametros.add(pId_Num_Perfil);
                 SP.parametros.add(pId_Login);
                 SP.parametros.add(pCve_Usuario);
-                // pCveSinCifrar is passed on exactly as received, right after pCve_Usuario. Both
-                // values are therefore part of SP.sql as written to the trace logs.
+                // pCveSinCifrar is passed on exactly as received, right after pCve_Usuario. The
+                // traces store SP.sql with it masked.
                 SP.parametros.add(pCveSinCifrar);
                 SP.parametros.add(pApellido_Paterno);
                 SP.parametros.add(pApellido_Materno);
@@ -511,6 +511,7 @@ namespace wmsProPlus
                 SP.parametros.add(pId_Num_Destino);
                 SP.parametros.add(pId_Usuario);
                 ds = SP.exec("cat_Usuario_pUP");
+                ((System.Collections.IList)SP.parametros)[6] = "'*****'";
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, SP.sql);
                 GrabaTrace(pUsuario, SP.sql, 1);
                 cnx.Close();
@@ -523,6 +524,7 @@ namespace wmsProPlus
                 lerrores = "ERROR[" + ex.Message + "]";
                 if (cnx.State == ConnectionState.Open)
                     cnx.Close();
+                if (SP.parametros.Count > 6) ((System.Collections.IList)SP.parametros)[6] = "'*****'";
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, SP.sql, true, lerrores);
                 GrabaTrace(pUsuario, SP.sql, 1, true, lerrores);
                 GrabaError(lerrores);
@@ -543,7 +545,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -583,7 +585,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // Taking the XML first means a bad oSel fails before any parameter is added.
@@ -627,7 +629,7 @@ namespace wmsProPlus
             string dt = cs.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=False; TrustServerCertificate=True";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;

@@ -31,7 +31,7 @@ namespace wmsProPlus
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
             // The connection uses the class fields for server, database and login. The caller's
             // pUsuario and pClave never reach it; they go only to the trace calls.
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -98,7 +98,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -146,7 +146,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -193,7 +193,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -242,7 +242,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -291,7 +291,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -336,7 +336,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -384,7 +384,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -430,7 +430,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -477,7 +477,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -524,7 +524,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -580,7 +580,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -639,7 +639,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -690,7 +690,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 
@@ -740,7 +740,7 @@ namespace wmsProPlus
 
             Cipher vDecrypt = new Cipher();
             string pDecriptada = vDecrypt.Decrypt(lclave_log);
-            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=False; TrustServerCertificate=True";
+            string strConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pDecriptada + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
 

@@ -31,7 +31,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -97,7 +97,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -149,7 +149,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -207,7 +207,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -254,7 +254,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -302,7 +302,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -355,7 +355,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -404,7 +404,7 @@ namespace wmsProPlus
                                             ";database=", this.basedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -444,7 +444,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -497,7 +497,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -549,7 +549,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -600,7 +600,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -647,7 +647,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -697,7 +697,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {
@@ -744,7 +744,7 @@ namespace wmsProPlus
                                             ";database=", this.lbasedatos,
                                             ";uid=", this.lusuario_log,
                                             ";pwd=", lcret,
-                                            ";Encrypt=False; TrustServerCertificate=True"
+                                            ";Encrypt=True; TrustServerCertificate=False"
                                             );
             try
             {

@@ -26,7 +26,7 @@ namespace wmsProPlus
             // An exception from Decrypt therefore reaches the caller directly and is not turned
             // into an "ERROR[...]" string or traced.
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -79,7 +79,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -125,7 +125,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -314,7 +314,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -356,7 +356,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -396,7 +396,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -438,7 +438,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -478,7 +478,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -515,7 +515,7 @@ namespace wmsProPlus
         /// </summary>
         public string Genera_Documento(int Id_Usuario, int pAmbiente, string pUsuario, string pClave, int pId_Num_Aplicacion,
            string pNom_Equipo, int Id_Num_cnxSesion, string Forma_Base, int pId_Num_Cita, string pCve_Documento, string pFecha_Cita,
-           bool pBit_CumpleFiscales, float pSubTot, float pIEPS, float pIVA, float pTotal, DataSet poDS)
+           bool pBit_CumpleFiscales, decimal pSubTot, decimal pIEPS, decimal pIVA, decimal pTotal, DataSet poDS)
         {
             string mensaje = string.Empty;
             string sXML = string.Empty;
@@ -524,7 +524,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -542,8 +542,7 @@ namespace wmsProPlus
                 // be one the procedure can convert.
                 storedProcedure.parametros.add(pFecha_Cita);
                 storedProcedure.parametros.add(pBit_CumpleFiscales);
-                // Amounts are float, so values carry single precision (about 7 significant digits)
-                // into the procedure. For example, 1234567.89 arrives as 1234568.
+                // Amounts are decimal, so they reach the procedure with all their digits.
                 storedProcedure.parametros.add(pSubTot);
                 storedProcedure.parametros.add(pIEPS);
                 storedProcedure.parametros.add(pIVA);
@@ -580,7 +579,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -622,7 +621,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -671,7 +670,7 @@ namespace wmsProPlus
             clsStoredProcedure storedProcedure = new clsStoredProcedure(conn);
             Cipher desEncriptar = new Cipher();
             string p_clave = desEncriptar.Decrypt(lclave_log);
-            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=False; TrustServerCertificate=True";
+            String strConexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + p_clave + ";Encrypt=True; TrustServerCertificate=False";
 
 
             try

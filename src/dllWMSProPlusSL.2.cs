@@ -25,7 +25,7 @@ namespace wmsProPlus {
             // lbasedatos and lusuario_log, so changing those fields affects the next call without
             // any restart.
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 // The connection string is assigned inside the try so that a malformed value is
@@ -94,7 +94,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -143,7 +143,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -188,7 +188,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -233,7 +233,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -279,7 +279,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -327,7 +327,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -371,7 +371,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -418,7 +418,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -471,7 +471,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -524,7 +524,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -571,7 +571,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -617,7 +617,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -662,7 +662,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;
@@ -709,7 +709,7 @@ namespace wmsProPlus {
             Security.Cipher desen = new Security.Cipher();
             String ls_clave_log = desen.Decrypt(lclave_log); //Desensamble de la clave
             String ls_cnnstr = "server=" + lservidor + ";database=" + lbasedatos +
-                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=False; TrustServerCertificate=True";
+                              ";uid=" + lusuario_log + ";pwd=" + ls_clave_log + ";Encrypt=True; TrustServerCertificate=False";
 
             try {
                 lcnn_datos.ConnectionString = ls_cnnstr;

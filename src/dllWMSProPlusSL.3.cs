@@ -36,7 +36,7 @@ namespace wmsProPlus
             // sit outside the try, so a failure here reaches the caller as an exception, not as
             // ERROR[...] text.
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -109,7 +109,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -154,7 +154,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -200,7 +200,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -245,7 +245,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -296,7 +296,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -341,7 +341,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -386,7 +386,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -433,7 +433,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -478,7 +478,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -523,7 +523,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -576,7 +576,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -621,7 +621,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -666,7 +666,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -711,7 +711,7 @@ namespace wmsProPlus
             Security.Cipher CLA = new();
             string lClaveLog = "";
             lClaveLog = CLA.Decrypt(lclave_log);
-            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=False; TrustServerCertificate=True";
+            string conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lClaveLog + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {

@@ -44,7 +44,7 @@ namespace wmsProPlus
             // logs.
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -145,7 +145,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -223,7 +223,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
  try
             {
@@ -297,7 +297,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -381,7 +381,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -464,7 +464,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -552,7 +552,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -632,7 +632,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -714,7 +714,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -792,7 +792,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -876,7 +876,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -953,7 +953,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
@@ -1039,7 +1039,7 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = pwd.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {

@@ -29,7 +29,7 @@ namespace wmsProPlus
             // The login password is decrypted again on every call and used only to build this
             // method's connection string.
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -90,7 +90,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -132,7 +132,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -174,7 +174,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -218,7 +218,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -260,7 +260,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -304,7 +304,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -351,7 +351,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -394,7 +394,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -435,7 +435,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -479,7 +479,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -521,7 +521,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -564,7 +564,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -606,7 +606,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;
@@ -647,7 +647,7 @@ namespace wmsProPlus
 
             Cipher ObjA = new Cipher();
             string lclave = ObjA.Decrypt(lclave_log);
-            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=False; TrustServerCertificate=True";
+            string lstrConn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 conexion.ConnectionString = lstrConn;

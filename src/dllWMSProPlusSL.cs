@@ -31,7 +31,7 @@ namespace wmsProPlus
             // The string is rebuilt on every call from lservidor, lbasedatos, lusuario_log and the
             // decrypted lclave_log, so a change to those fields takes effect on the next call
             // without any other step.
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // The connection string is parsed when it is assigned, so a malformed value fails
@@ -91,7 +91,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -133,7 +133,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -180,7 +180,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -224,7 +224,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -271,7 +271,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -321,7 +321,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -366,7 +366,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -412,7 +412,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -462,7 +462,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -506,7 +506,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -551,7 +551,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -597,7 +597,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -648,7 +648,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;
@@ -702,7 +702,7 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=False; TrustServerCertificate=True";
+            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnn.ConnectionString = cnx;

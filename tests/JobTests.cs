@@ -26,6 +26,14 @@ namespace wmsProPlus.Tests
             Assert.Contains("EXEC " + procedimiento + " ", File.ReadAllText(TraceFile(dll, U)));
         }
 
+        // The password reached the procedure, and neither the session record nor the trace holds it.
+        static void Oculta(dllWMSProPlus dll, List<JArray> calls, string clave)
+        {
+            Assert.Contains(clave, Values(calls[0]));
+            Assert.DoesNotContain(clave, (string)calls[1][9]);
+            Assert.DoesNotContain(clave, File.ReadAllText(TraceFile(dll, U)));
+        }
+
         static DataSet Renglones()
         {
             var ds = new DataSet("Datos");
@@ -43,6 +51,8 @@ namespace wmsProPlus.Tests
             Assert.Equal("Configuracion_pUP", (string)Row(json)["Procedimiento"]);
             Assert.Equal(7L, (long)Row(json)["P1"]);
             Assert.Single(calls);
+            calls = Calls(() => dll.apActualizacionSistema_pUP(7, 1, U, "x", 3, E, 11, F, "A", "1.0", 3, "HOST", "admin", "S3creta", 2));
+            Oculta(dll, calls, "S3creta");
         }
 
         [Fact]
@@ -51,6 +61,8 @@ namespace wmsProPlus.Tests
             var dll = Dll();
             var calls = Calls(() => Assert.Equal("", dll.CrearSesion_pUP(7, 1, U, "x", 3, E, 11, F)));
             Ran(dll, calls, "CrearSesion_pUP", "7");
+            calls = Calls(() => dll.AdministracionLogines_pUP(7, 1, U, "x", 3, E, 11, F, "jperez", "S3creta"));
+            Oculta(dll, calls, "S3creta");
         }
 
         [Fact]
@@ -71,6 +83,8 @@ namespace wmsProPlus.Tests
             var calls = Calls(() => json = dll.Catalogo_Alm(7, 1, U, "x", 3, E, 11, F, "A", "Almacén central", "ALC", 0));
             Assert.Equal("Almacén central", (string)Row(json)["P3"]);
             Ran(dll, calls, "cat_Alm_pUP", "7", "A", "Almacén central", "ALC", "0");
+            calls = Calls(() => dll.cat_Usuario_pUP(7, 1, U, "x", 3, E, 11, F, "A", 2, 3, "jperez", "cifrada", "S3creta", "Pérez", "López", "Juan", 100, 5, 0));
+            Oculta(dll, calls, "S3creta");
         }
 
         [Fact]
@@ -79,6 +93,8 @@ namespace wmsProPlus.Tests
             var dll = Dll();
             var calls = Calls(() => Assert.Equal("", dll.AsignacionAndenCita_pUP(7, 1, U, "x", 3, E, 11, F, 120, 45)));
             Ran(dll, calls, "AsignacionAndenCita_pUP", "7", "120", "45");
+            calls = Calls(() => dll.Genera_Documento(7, 1, U, "x", 3, E, 11, F, 120, "FAC-1", "20261213", true, 1234567.89m, 0m, 197530.86m, 1432098.75m, Renglones()));
+            Assert.Equal(new object[] { "1234567.89", "0", "197530.86", "1432098.75" }, Values(calls[0])[5..9]);
         }
 
         [Fact]
