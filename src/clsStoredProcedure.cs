@@ -3,7 +3,6 @@ using System.Data;
 using System.Text;
 using System.Collections;
 using System.Globalization;
-using System.Threading;
 
 using Microsoft.Data.SqlClient;
 
