@@ -16,10 +16,10 @@ namespace wmsProPlus
             if (activartrace == "NO")
                 return;
 
-            Cipher A = new Cipher();
+            Cipher cipher = new Cipher();
 
             string cEncriptar = Encriptar;
-            string cContrasena = A.Decrypt(lclave_log);
+            string cContrasena = cipher.Decrypt(lclave_log);
             string lmensajeaux = string.Empty;
             SqlConnection Conn = new SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(Conn);
@@ -29,7 +29,7 @@ namespace wmsProPlus
 
             if (cEncriptar == "SI")
             {
-                pComando = A.Encrypt(pComando);
+                pComando = cipher.Encrypt(pComando);
                 lBit_Encriptar = 1;
             }
 
@@ -67,10 +67,10 @@ namespace wmsProPlus
             if (activartrace == "NO")
                 return;
 
-            Cipher A = new Cipher();
+            Cipher cipher = new Cipher();
 
             string cEncriptar = Encriptar;
-            string cContrasena = A.Decrypt(lclave_log);
+            string cContrasena = cipher.Decrypt(lclave_log);
             string lmensajeaux = string.Empty;
             SqlConnection Conn = new SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(Conn);
@@ -80,7 +80,7 @@ namespace wmsProPlus
 
             if (cEncriptar == "SI")
             {
-                pComando = A.Encrypt(pComando);
+                pComando = cipher.Encrypt(pComando);
                 lBit_Encriptar = 1;
             }
 
@@ -117,9 +117,9 @@ namespace wmsProPlus
 
         public void GrabaErrorDB(string pError)
         { 
-            Cipher A = new Cipher();
+            Cipher cipher = new Cipher();
 
-            string cContrasena = A.Decrypt(lclave_log);
+            string cContrasena = cipher.Decrypt(lclave_log);
             string lmensajeaux = string.Empty;
             SqlConnection Conn = new SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(Conn);

@@ -22,10 +22,10 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
+            Security.Cipher cipher = new Security.Cipher();
             // Decryption and connection-string assembly run before the try. A failure here is not
             // turned into error text; it propagates to the caller untraced.
-            string lcret = e.Decrypt(this.lclave_log);
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -90,8 +90,8 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-            string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -142,8 +142,8 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-            string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -200,8 +200,8 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-            string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -247,8 +247,8 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-            string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -295,8 +295,8 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-            string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -348,8 +348,8 @@ namespace wmsProPlus
             
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-            string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -393,9 +393,9 @@ namespace wmsProPlus
         {
             string lerror = string.Empty;
             DataSet ds = new DataSet();
-            Security.Cipher e = new Security.Cipher();
+            Security.Cipher cipher = new Security.Cipher();
              // The decryption runs outside the try, as in the other methods.
-             string lcret = e.Decrypt(this.lclave_log);
+             string lcret = cipher.Decrypt(this.lclave_log);
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
             // servidor and basedatos are lservidor and lbasedatos under other names.
@@ -437,8 +437,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -490,8 +490,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -542,8 +542,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -593,8 +593,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -640,8 +640,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -690,8 +690,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,
@@ -737,8 +737,8 @@ namespace wmsProPlus
              
             SqlConnection cnx = new SqlConnection();
             clsStoredProcedure sqlsp = new clsStoredProcedure(cnx);
-            Security.Cipher e = new Security.Cipher();
-             string lcret = e.Decrypt(this.lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+             string lcret = cipher.Decrypt(this.lclave_log);
             string cadenaCnx = string.Concat(
                                             "server=", this.lservidor,
                                             ";database=", this.lbasedatos,

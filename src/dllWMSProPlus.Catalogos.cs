@@ -20,17 +20,17 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
+            Security.Cipher cipher = new Security.Cipher();
             // This runs outside the try block, so an exception from Decrypt goes straight to the
             // caller instead of becoming "ERROR[...]" text, and nothing is logged for it. The same
             // holds for every method in this class.
-            string dt = cs.Decrypt(lclave_log);
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
             // The connection string is rebuilt from the shared fields on every call, so a change
             // to lservidor, lbasedatos, lusuario_log or lclave_log takes effect on the next call
             // without any reset.
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -86,11 +86,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -130,11 +130,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -173,11 +173,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -218,11 +218,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -261,11 +261,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -303,11 +303,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -346,11 +346,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -390,11 +390,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // GetXml runs inside the try block, so a null oSel surfaces as an "ERROR[...]"
@@ -440,11 +440,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -484,11 +484,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -541,11 +541,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;
@@ -581,11 +581,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // Taking the XML first means a bad oSel fails before any parameter is added.
@@ -625,11 +625,11 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             Microsoft.Data.SqlClient.SqlConnection cnx = new Microsoft.Data.SqlClient.SqlConnection();
             clsStoredProcedure SP = new clsStoredProcedure(cnx);
-            Security.Cipher cs = new Security.Cipher();
-            string dt = cs.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string clave = cipher.Decrypt(lclave_log);
 
             String Conexion;
-            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + dt + ";Encrypt=True; TrustServerCertificate=False";
+            Conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 cnx.ConnectionString = Conexion;

@@ -38,10 +38,10 @@ namespace wmsProPlus
             // The string is assigned later inside the try, so the wrapper must read it at
             // execution time, not at construction.
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
+            Security.Cipher cipher = new Security.Cipher();
             // The password comes from the class-level lclave_log, not from pClave. pUsuario and
             // pClave never reach the connection; they are only passed on to the trace calls.
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             // The connection string is built from class-level fields, so every call connects with
             // the same server, database and login, whatever the caller passes in.
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
@@ -122,8 +122,8 @@ namespace wmsProPlus
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
             // Uses the class-level credentials, the same as every other method here.
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -181,8 +181,8 @@ namespace wmsProPlus
             clsStoredProcedure sp = new clsStoredProcedure(cn);
             // The connection string is built before the try, so a Decrypt failure is thrown to the
             // caller, not returned as text.
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -237,8 +237,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -288,8 +288,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -346,8 +346,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -408,8 +408,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -480,8 +480,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -540,8 +540,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -596,8 +596,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -647,8 +647,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -704,8 +704,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -759,8 +759,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -812,8 +812,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try
@@ -866,8 +866,8 @@ namespace wmsProPlus
             DataSet ds = new DataSet();
             SqlConnection cn = new SqlConnection();
             clsStoredProcedure sp = new clsStoredProcedure(cn);
-            Security.Cipher objWMS = new Security.Cipher();
-            string pClave_desencriptada = objWMS.Decrypt(lclave_log);
+            Security.Cipher cipher = new Security.Cipher();
+            string pClave_desencriptada = cipher.Decrypt(lclave_log);
             string lcadena_conexion = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + pClave_desencriptada
                      + ";Encrypt=True; TrustServerCertificate=False";
             try

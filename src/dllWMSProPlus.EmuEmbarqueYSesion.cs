@@ -24,8 +24,8 @@ namespace wmsProPlus
             Cipher ea = new Cipher();
             // Decryption runs outside the try, so if it throws, the exception reaches the caller
             // and none of the trace or error logging below happens.
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -89,8 +89,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -151,8 +151,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -209,8 +209,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -264,8 +264,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -324,8 +324,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -386,8 +386,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -444,8 +444,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -514,8 +514,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -585,8 +585,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -646,8 +646,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -708,8 +708,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             try
             {
@@ -768,8 +768,8 @@ namespace wmsProPlus
             clsStoredProcedure sp_eq = new clsStoredProcedure(cnxSql);
 
             Cipher ea = new Cipher();
-            string QCve1 = ea.Decrypt(lclave_log);
-            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + QCve1;
+            string clave = ea.Decrypt(lclave_log);
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave;
 
             // Encryption applies only when Encriptar is exactly "SI". The comparison is
             // case-sensitive, so "si" or "Si" leave the command in plain text.

@@ -19,10 +19,10 @@ namespace wmsProPlus
 			Cipher cipher = new Cipher();
 			// Decrypt runs outside the try, so if it throws, the exception goes straight to the
 			// caller and no trace or error record is written.
-			string value = cipher.Decrypt(lclave_log);
+			string clave = cipher.Decrypt(lclave_log);
 			// The connection string is rebuilt on every call from the shared fields, so changes to
 			// lservidor, lbasedatos or the login take effect on the next call without any restart.
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -75,8 +75,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -117,8 +117,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -154,8 +154,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -194,8 +194,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -236,8 +236,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -273,8 +273,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -311,8 +311,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -358,8 +358,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -404,8 +404,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -444,8 +444,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -482,8 +482,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -519,8 +519,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -557,8 +557,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;
@@ -595,8 +595,8 @@ namespace wmsProPlus
 			SqlConnection sqlConnection = new SqlConnection();
 			clsStoredProcedure clsStoredProcedure = new clsStoredProcedure(sqlConnection);
 			Cipher cipher = new Cipher();
-			string value = cipher.Decrypt(lclave_log);
-			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + value + ";Encrypt=True; TrustServerCertificate=False";
+			string clave = cipher.Decrypt(lclave_log);
+			string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
 			try
 			{
 				sqlConnection.ConnectionString = connectionString;

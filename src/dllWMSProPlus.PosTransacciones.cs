@@ -36,13 +36,13 @@ namespace wmsProPlus
 
 
             // The stored login password is decrypted on each call and is not kept between calls.
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             // The connection string is rebuilt from the class-level server, database and login
             // fields each time, so changes to those fields apply to the next call.
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             // Encrypt=True with TrustServerCertificate=False makes the client validate the server
             // certificate. A server whose certificate does not validate fails here and comes back
             // as an ERROR string.
@@ -144,11 +144,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -224,11 +224,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -301,11 +301,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -378,11 +378,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -458,11 +458,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -535,11 +535,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -614,11 +614,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -690,11 +690,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -765,11 +765,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -840,11 +840,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -918,11 +918,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -999,11 +999,11 @@ namespace wmsProPlus
             SqlConnection lConn = new SqlConnection();
             clsStoredProcedure lSP = new clsStoredProcedure(lConn);
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 
@@ -1083,11 +1083,11 @@ namespace wmsProPlus
 
 
 
-            Cipher ldll = new Cipher();
-            string c = ldll.Decrypt(lclave_log);
+            Cipher cipher = new Cipher();
+            string lClave = cipher.Decrypt(lclave_log);
 
             string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + c;
+            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
             vs += ";Encrypt=True; TrustServerCertificate=False";
 
 

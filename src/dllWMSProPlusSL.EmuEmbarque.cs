@@ -37,12 +37,12 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
             // Decrypt runs before the try block, so an exception here reaches the caller directly.
             // It never becomes an ERROR[...] string and is never written to the trace or error
             // logs.
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -141,9 +141,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -219,9 +219,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -293,9 +293,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -377,9 +377,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -460,9 +460,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -548,9 +548,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -628,9 +628,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -710,9 +710,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -788,9 +788,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -872,9 +872,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -949,9 +949,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
@@ -1035,9 +1035,9 @@ namespace wmsProPlus
             SqlConnection cnn = new SqlConnection();
 
             clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
-            Cipher pwd = new Cipher();
+            Cipher cipher = new Cipher();
             string lclave = string.Empty;
-            lclave = pwd.Decrypt(lclave_log);
+            lclave = cipher.Decrypt(lclave_log);
 
             string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
