@@ -21,7 +21,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             // The password is decrypted and the connection string built before the try block. An
             // exception thrown here reaches the caller as an exception, not as the "ERROR[...]"
@@ -38,15 +38,15 @@ namespace wmsProPlus
                 // Parameters are added without names, so the order of the add calls is the only
                 // thing tying each value to the procedure's parameters. Keep this order in step
                 // with the procedure's signature.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                miConjunto = sql.exec("ConsultarEstadoAndenes_pUP");
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                miConjunto = sp.exec("ConsultarEstadoAndenes_pUP");
 
                 // The session trace and the trace are written only after exec has returned. If
                 // either of them throws, the catch block still reports an error, even though the
                 // procedure has already run.
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 // The connection is closed before serializing. SerializeObject only reads the
                 // DataSet already filled in memory.
@@ -67,10 +67,10 @@ namespace wmsProPlus
                 // failure happened before or during opening.
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                // sql.sql holds whatever was recorded on the helper at the moment of failure. If
+                // sp.sql holds whatever was recorded on the helper at the moment of failure. If
                 // the failure came before exec, it reflects the reset state instead of a call.
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -109,7 +109,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -122,28 +122,28 @@ namespace wmsProPlus
 
                 // Id_Usuario always goes first, followed by the location fields in the order the
                 // procedure expects. Inserting a value in the middle shifts every value after it.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pId_Num_Localidad);
-                sql.parametros.add(pCve_Columna);
-                sql.parametros.add(pCant_Tarimas);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pCve_Columna);
+                sp.parametros.add(pCant_Tarimas);
                 // pPeso_Max is passed as a double, so any rounding to the column's precision
                 // happens on the database side.
-                sql.parametros.add(pPeso_Max);
-                sql.parametros.add(pCant_Pza);
-                sql.parametros.add(pCant_Emp);
-                sql.parametros.add(pStipo_Manejo);
-                sql.parametros.add(pId_Num_TipoClasificacion);
-                sql.parametros.add(pBit_CodigoMultiple);
-                miConjunto = sql.exec("GrabarLocalidad_pUP");
+                sp.parametros.add(pPeso_Max);
+                sp.parametros.add(pCant_Pza);
+                sp.parametros.add(pCant_Emp);
+                sp.parametros.add(pStipo_Manejo);
+                sp.parametros.add(pId_Num_TipoClasificacion);
+                sp.parametros.add(pBit_CodigoMultiple);
+                miConjunto = sp.exec("GrabarLocalidad_pUP");
 
 
 
 
                 // Logging happens after exec, so a logging failure turns an already completed save
                 // into an "ERROR[...]" result.
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
 
@@ -155,8 +155,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -187,7 +187,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -200,19 +200,19 @@ namespace wmsProPlus
 
                 // The order is user, operation key, destination, hours, minutes, distance. The
                 // hour and minute values go in as separate integers and are not combined here.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pCve_Operacion);
-                sql.parametros.add(pId_Num_Destino);
-                sql.parametros.add(pCant_Hrs);
-                sql.parametros.add(pCant_Minutos);
-                sql.parametros.add(pCant_Distancia);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pCve_Operacion);
+                sp.parametros.add(pId_Num_Destino);
+                sp.parametros.add(pCant_Hrs);
+                sp.parametros.add(pCant_Minutos);
+                sp.parametros.add(pCant_Distancia);
                 // The procedure name is passed exactly as written, including its trailing space.
-                miConjunto = sql.exec("cat_Distancia_Destino_pUP ");
+                miConjunto = sp.exec("cat_Distancia_Destino_pUP ");
 
  
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
                 
@@ -224,8 +224,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -256,7 +256,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -269,17 +269,17 @@ namespace wmsProPlus
 
                 // pId_Num_Ruta is added last, after the text fields, matching the positional order
                 // the procedure receives.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pCve_Operacion);
-                sql.parametros.add(pDesc_Ruta);
-                sql.parametros.add(pAbrev_Ruta);
-                sql.parametros.add(pId_Num_Ruta);
-                miConjunto = sql.exec("cat_Ruta_pUP ");
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pCve_Operacion);
+                sp.parametros.add(pDesc_Ruta);
+                sp.parametros.add(pAbrev_Ruta);
+                sp.parametros.add(pId_Num_Ruta);
+                miConjunto = sp.exec("cat_Ruta_pUP ");
 
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
 
@@ -291,8 +291,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -321,7 +321,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -334,16 +334,16 @@ namespace wmsProPlus
 
                 // The order is user, route, operation key, destination. Swapping the two integer
                 // ids would still bind without complaint, because both are int.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pId_Num_Ruta);
-                sql.parametros.add(pCve_Operacion);
-                sql.parametros.add(pId_Num_Destino);
-                miConjunto = sql.exec("cat_Ruta_Destino_pUP ");
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pId_Num_Ruta);
+                sp.parametros.add(pCve_Operacion);
+                sp.parametros.add(pId_Num_Destino);
+                miConjunto = sp.exec("cat_Ruta_Destino_pUP ");
 
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
 
@@ -355,8 +355,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -392,7 +392,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -405,21 +405,21 @@ namespace wmsProPlus
 
                 // pFecCaducidad is sent as the caller's string without parsing. Its format has to
                 // be one the procedure can convert.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pId_Num_TipoAjuste);
-                sql.parametros.add(pId_Num_MotivoAjuste);
-                sql.parametros.add(pId_Fol_Tarima);
-                sql.parametros.add(pId_Num_SKU);
-                sql.parametros.add(pCant_Tarima_Despues);
-                sql.parametros.add(pEdo_Calidad_Despues);
-                sql.parametros.add(pCant_DiasVida);
-                sql.parametros.add(pFecCaducidad);
-                miConjunto = sql.exec("CrearAjuste_pUP");
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pId_Num_TipoAjuste);
+                sp.parametros.add(pId_Num_MotivoAjuste);
+                sp.parametros.add(pId_Fol_Tarima);
+                sp.parametros.add(pId_Num_SKU);
+                sp.parametros.add(pCant_Tarima_Despues);
+                sp.parametros.add(pEdo_Calidad_Despues);
+                sp.parametros.add(pCant_DiasVida);
+                sp.parametros.add(pFecCaducidad);
+                miConjunto = sp.exec("CrearAjuste_pUP");
 
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
 
@@ -431,8 +431,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -464,7 +464,7 @@ namespace wmsProPlus
             string lerror = string.Empty;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -479,18 +479,18 @@ namespace wmsProPlus
 
                 // The XML goes last, after the type, the date range strings and pInv. The three
                 // sibling picking methods below use this same order.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(Stipo);
-                sql.parametros.add(pFecIni);
-                sql.parametros.add(pFecFin);
-                sql.parametros.add(pInv);
-                sql.parametros.add(mStrEvento);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(Stipo);
+                sp.parametros.add(pFecIni);
+                sp.parametros.add(pFecFin);
+                sp.parametros.add(pInv);
+                sp.parametros.add(mStrEvento);
 
-                miConjunto = sql.exec("GuardarSurtidoOrdenSalida_pUP");
+                miConjunto = sp.exec("GuardarSurtidoOrdenSalida_pUP");
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
@@ -501,8 +501,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -536,7 +536,7 @@ namespace wmsProPlus
             string lerror = string.Empty;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -545,22 +545,22 @@ namespace wmsProPlus
             try
             {
                 // The DataSet is flattened to XML before the connection string is set. A failure
-                // here leaves sql.sql in its reset state in the trace.
+                // here leaves sp.sql in its reset state in the trace.
                 mStrEvento = dsSel.GetXml();
                 sqlConection.ConnectionString = cadenaconexion;
 
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(Stipo);
-                sql.parametros.add(pFecIni);
-                sql.parametros.add(pFecFin);
-                sql.parametros.add(pInv);
-                sql.parametros.add(mStrEvento);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(Stipo);
+                sp.parametros.add(pFecIni);
+                sp.parametros.add(pFecFin);
+                sp.parametros.add(pInv);
+                sp.parametros.add(mStrEvento);
 
-                miConjunto = sql.exec("GuardarSurtido_x_Codigo_OrdenSalida_pUP");
+                miConjunto = sp.exec("GuardarSurtido_x_Codigo_OrdenSalida_pUP");
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
                 return jsonResult;
@@ -570,8 +570,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -605,7 +605,7 @@ namespace wmsProPlus
             string lerror = string.Empty;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -616,18 +616,18 @@ namespace wmsProPlus
                 mStrEvento = dsSel.GetXml();
                 sqlConection.ConnectionString = cadenaconexion;
 
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(Stipo);
-                sql.parametros.add(pFecIni);
-                sql.parametros.add(pFecFin);
-                sql.parametros.add(pInv);
-                sql.parametros.add(mStrEvento);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(Stipo);
+                sp.parametros.add(pFecIni);
+                sp.parametros.add(pFecFin);
+                sp.parametros.add(pInv);
+                sp.parametros.add(mStrEvento);
 
-                miConjunto = sql.exec("GuardarSurtido_a_ZT_OrdenSalida_pUP");
+                miConjunto = sp.exec("GuardarSurtido_a_ZT_OrdenSalida_pUP");
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
                 return jsonResult;
@@ -637,8 +637,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -671,7 +671,7 @@ namespace wmsProPlus
             string lerror = string.Empty;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -682,18 +682,18 @@ namespace wmsProPlus
                 mStrEvento = dsSel.GetXml();
                 sqlConection.ConnectionString = cadenaconexion;
 
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(Stipo);
-                sql.parametros.add(pFecIni);
-                sql.parametros.add(pFecFin);
-                sql.parametros.add(pInv);
-                sql.parametros.add(mStrEvento);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(Stipo);
+                sp.parametros.add(pFecIni);
+                sp.parametros.add(pFecFin);
+                sp.parametros.add(pInv);
+                sp.parametros.add(mStrEvento);
 
-                miConjunto = sql.exec("GuardarSurtido_Inv_ZT_OrdenSalida_pUP");
+                miConjunto = sp.exec("GuardarSurtido_Inv_ZT_OrdenSalida_pUP");
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
                 return jsonResult;
@@ -703,8 +703,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -739,7 +739,7 @@ namespace wmsProPlus
             string lerror = string.Empty;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -752,19 +752,19 @@ namespace wmsProPlus
 
                 // The order is user, client, type, start date, end date, pInv, then the XML. It
                 // differs from the non-client variants only by the client id in second place.
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pId_Num_Cliente);
-                sql.parametros.add(Stipo);
-                sql.parametros.add(pFecIni);
-                sql.parametros.add(pFecFin);
-                sql.parametros.add(pInv);
-                sql.parametros.add(mStrEvento);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pId_Num_Cliente);
+                sp.parametros.add(Stipo);
+                sp.parametros.add(pFecIni);
+                sp.parametros.add(pFecFin);
+                sp.parametros.add(pInv);
+                sp.parametros.add(mStrEvento);
 
-                miConjunto = sql.exec("GuardarSurtidoOrdenSalida_Cliente_pUP");
+                miConjunto = sp.exec("GuardarSurtidoOrdenSalida_Cliente_pUP");
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
                 return jsonResult;
@@ -774,8 +774,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -805,7 +805,7 @@ namespace wmsProPlus
             string lerror = string.Empty;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -818,15 +818,15 @@ namespace wmsProPlus
                 mStrEvento = dsSel.GetXml();
                 sqlConection.ConnectionString = cadenaconexion;
 
-                sql.reset();
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pId_Folio_SOS);
-                sql.parametros.add(mStrEvento);
+                sp.reset();
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pId_Folio_SOS);
+                sp.parametros.add(mStrEvento);
 
-                miConjunto = sql.exec("GuardarSurtidoPendienteOrdenSalida_pUP");
+                miConjunto = sp.exec("GuardarSurtidoPendienteOrdenSalida_pUP");
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
                 return jsonResult;
@@ -836,8 +836,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }
@@ -873,7 +873,7 @@ namespace wmsProPlus
             string lerror;
             DataSet miConjunto = new DataSet();
             SqlConnection sqlConection = new SqlConnection();
-            clsStoredProcedure sql = new clsStoredProcedure(sqlConection);
+            clsStoredProcedure sp = new clsStoredProcedure(sqlConection);
 
             Security.Cipher ObjUtilerias = new Security.Cipher();
             string lpass = ObjUtilerias.Decrypt(lclave_log);
@@ -882,26 +882,26 @@ namespace wmsProPlus
             try
             {
                 sqlConection.ConnectionString = cadenaconexion;
-                sql.reset();
+                sp.reset();
 
                 // The minimum is added before the maximum. The range is not checked here, so min
                 // greater than max is passed through to the procedure.
-                sql.parametros.add(Id_Usuario);
-                sql.parametros.add(pCveOperacion);
-                sql.parametros.add(pId_Num_SKU);
-                sql.parametros.add(pId_Num_Localidad);
-                sql.parametros.add(pCant_MinEmpaque);
-                sql.parametros.add(pCant_MaxEmpaque);
+                sp.parametros.add(Id_Usuario);
+                sp.parametros.add(pCveOperacion);
+                sp.parametros.add(pId_Num_SKU);
+                sp.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pCant_MinEmpaque);
+                sp.parametros.add(pCant_MaxEmpaque);
                 
 
-                miConjunto = sql.exec("GenerarLocalidadPicking_pUP");
+                miConjunto = sp.exec("GenerarLocalidadPicking_pUP");
 
 
 
 
                 // As in every method here, the trace is written only after the procedure has run.
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql);
-                GrabaTrace(pUsuario, sql.sql, 1);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
                 sqlConection.Close();
                 var jsonResult = JsonConvert.SerializeObject(miConjunto);
 
@@ -913,8 +913,8 @@ namespace wmsProPlus
                 lerror = "ERROR[" + ex.Message + "]";
                 if (sqlConection.State == ConnectionState.Open)
                     sqlConection.Close();
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sql.sql, true, lerror);
-                GrabaTrace(pUsuario, sql.sql, 1, true, lerror);
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lerror);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lerror);
                 GrabaError(lerror);
                 return lerror;
             }

@@ -36,7 +36,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             // Decrypt runs before the try block, so an exception here reaches the caller directly.
@@ -53,33 +53,33 @@ namespace wmsProPlus
                 cnn.ConnectionString = lcnn;
                 // reset clears the parameters and SQL text left by an earlier call on this helper.
                 // Without it the previous values would be sent again ahead of the new ones.
-                clsCnn.reset();
+                sp.reset();
 
                 // Parameters are passed by position, not by name. The add calls must follow the
                 // procedure's declared parameter order, and the user id always comes first in
                 // every method of this file.
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
 
-                clsCnn.parametros.add(pId_Tarea);
+                sp.parametros.add(pId_Tarea);
 
 
                 // The result is the full DataSet, so every result set the procedure returns
                 // becomes its own table in the JSON.
-                ds = clsCnn.exec("emu_sos_tv_PonerEnProceso_pUP ");
+                ds = sp.exec("emu_sos_tv_PonerEnProceso_pUP ");
 
 
-                // Session tracing comes before the plain trace, and both use clsCnn.sql, the text
+                // Session tracing comes before the plain trace, and both use sp.sql, the text
                 // of the call just executed. If either logging call throws, control moves to the
                 // catch block, and that same call is logged a second time, now flagged as an
                 // error.
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                Forma_Base, clsCnn.sql);
+                                Forma_Base, sp.sql);
 
                 // The constant 1 is passed unchanged in every method here, in both the success and
                 // the error path.
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
                 // The connection is closed before serializing, because the DataSet already holds
@@ -104,12 +104,12 @@ namespace wmsProPlus
                 if (cnn.State == ConnectionState.Open)
                     cnn.Close();
 
-                // The extra true and lresultado arguments mark this as a failed call. clsCnn.sql
+                // The extra true and lresultado arguments mark this as a failed call. sp.sql
                 // may be empty or partial if the failure happened before exec built the statement.
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 // The same error text goes to the error log, the trace and the caller, so all
                 // three can be matched to each other.
                 GrabaError(lresultado);
@@ -140,7 +140,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -151,25 +151,25 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pId_Tarea);
+                sp.parametros.add(pId_Tarea);
 
-                clsCnn.parametros.add(pId_Tarea_Detalle);
+                sp.parametros.add(pId_Tarea_Detalle);
 
-                clsCnn.parametros.add(pCant_Empaque);
+                sp.parametros.add(pCant_Empaque);
 
                 // The package count is passed as given. Checking zero or negative counts is left
                 // to the procedure.
-                ds = clsCnn.exec("emu_sos_tv_ConfirmarCodigoViaje_pUP ");
+                ds = sp.exec("emu_sos_tv_ConfirmarCodigoViaje_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                                                Forma_Base, sp.sql);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
 
@@ -190,8 +190,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql,true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql,true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -218,7 +218,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -229,22 +229,22 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
-
-
-                clsCnn.parametros.add(pId_Tarea);
+                sp.parametros.add(Id_Usuario);
 
 
-                ds = clsCnn.exec("emu_sos_tv_Terminarla_pUP ");
+                sp.parametros.add(pId_Tarea);
+
+
+                ds = sp.exec("emu_sos_tv_Terminarla_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 cnn.Close();
 
@@ -263,8 +263,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -292,7 +292,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -303,31 +303,31 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Fol_Tarima);
+                sp.parametros.add(pId_Fol_Tarima);
 
                 // For loading this is the pallet's current location. The unloading method passes
                 // the destination location in the same position.
-                clsCnn.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pId_Num_Localidad);
 
-                clsCnn.parametros.add(pId_Fol_Emb);
+                sp.parametros.add(pId_Fol_Emb);
 
-                clsCnn.parametros.add(pId_Fol_GuiaEmb);
+                sp.parametros.add(pId_Fol_GuiaEmb);
 
-                ds = clsCnn.exec("emu_Emb_SubirTarima_pUP ");
+                ds = sp.exec("emu_Emb_SubirTarima_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 cnn.Close();
 
@@ -346,8 +346,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -376,7 +376,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -387,29 +387,29 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Fol_Tarima);
+                sp.parametros.add(pId_Fol_Tarima);
 
-                clsCnn.parametros.add(pId_Num_LocalidadDest);
+                sp.parametros.add(pId_Num_LocalidadDest);
 
-                clsCnn.parametros.add(pId_Fol_Emb);
+                sp.parametros.add(pId_Fol_Emb);
 
-                clsCnn.parametros.add(pId_Fol_GuiaEmb);
+                sp.parametros.add(pId_Fol_GuiaEmb);
 
-                ds = clsCnn.exec("emu_Emb_BajarTarima_pUP ");
+                ds = sp.exec("emu_Emb_BajarTarima_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 cnn.Close();
 
@@ -428,8 +428,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -459,7 +459,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -470,33 +470,33 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pId_Num_Localidad);
 
 
                 // The destination goes third here, but sixth when a store is opened. Keep each
                 // order as declared by its own procedure.
-                clsCnn.parametros.add(pId_Num_Destino);
+                sp.parametros.add(pId_Num_Destino);
 
-                clsCnn.parametros.add(pId_Fol_Emb);
+                sp.parametros.add(pId_Fol_Emb);
 
-                clsCnn.parametros.add(pId_Fol_GuiaEmb);
+                sp.parametros.add(pId_Fol_GuiaEmb);
 
-                clsCnn.parametros.add(pNum_Secuencia);
+                sp.parametros.add(pNum_Secuencia);
 
-                ds = clsCnn.exec("emu_Emb_CerrarTienda_pUP ");
+                ds = sp.exec("emu_Emb_CerrarTienda_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
 
@@ -517,8 +517,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -547,7 +547,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -558,29 +558,29 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pId_Num_Localidad);
 
-                clsCnn.parametros.add(pId_Fol_Emb);
+                sp.parametros.add(pId_Fol_Emb);
 
-                clsCnn.parametros.add(pId_Fol_GuiaEmb);
+                sp.parametros.add(pId_Fol_GuiaEmb);
 
-                clsCnn.parametros.add(pId_Num_Destino);
+                sp.parametros.add(pId_Num_Destino);
 
-                ds = clsCnn.exec("emu_Emb_AbrirTienda_pUP ");
+                ds = sp.exec("emu_Emb_AbrirTienda_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 cnn.Close();
 
@@ -599,8 +599,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -627,7 +627,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -638,30 +638,30 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pId_Num_Localidad);
 
-                clsCnn.parametros.add(pId_Fol_Emb);
+                sp.parametros.add(pId_Fol_Emb);
 
                 // The seal key is sent as a string, so leading zeros and letters reach the
                 // procedure unchanged.
-                clsCnn.parametros.add(pCve_Marchamo);
+                sp.parametros.add(pCve_Marchamo);
 
 
-                ds = clsCnn.exec("emu_Emb_CerraEmbarque_pUP ");
+                ds = sp.exec("emu_Emb_CerraEmbarque_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
                 cnn.Close();
@@ -681,8 +681,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -709,7 +709,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -720,23 +720,23 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Fol_Emb);
+                sp.parametros.add(pId_Fol_Emb);
 
 
-                ds = clsCnn.exec("emu_EmbarqueManiobrista_pUP ");
+                ds = sp.exec("emu_EmbarqueManiobrista_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 cnn.Close();
 
@@ -755,8 +755,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -787,7 +787,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -798,32 +798,32 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Fol_Tarima_Origen);
+                sp.parametros.add(pId_Fol_Tarima_Origen);
 
-                clsCnn.parametros.add(pId_Num_SKU_Origen);
+                sp.parametros.add(pId_Num_SKU_Origen);
 
                 // The count applies to the source SKU only. Whether it may reach or exceed the
                 // quantity on the pallet is decided by the procedure.
-                clsCnn.parametros.add(pCant_Empaque_Origen);
+                sp.parametros.add(pCant_Empaque_Origen);
 
 
-                clsCnn.parametros.add(pId_Fol_Tarima_Destino);
+                sp.parametros.add(pId_Fol_Tarima_Destino);
 
-                ds = clsCnn.exec("emu_RemonteParcial_pUP ");
+                ds = sp.exec("emu_RemonteParcial_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
                 cnn.Close();
@@ -843,8 +843,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -871,7 +871,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -882,25 +882,25 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Movimiento);
+                sp.parametros.add(pCve_Movimiento);
 
-                clsCnn.parametros.add(pId_Fol_Tarima_Origen);
+                sp.parametros.add(pId_Fol_Tarima_Origen);
 
-                clsCnn.parametros.add(pId_Fol_Tarima_Destino);
+                sp.parametros.add(pId_Fol_Tarima_Destino);
 
-                ds = clsCnn.exec("emu_RemonteTotal_pUP ");
+                ds = sp.exec("emu_RemonteTotal_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
                 cnn.Close();
@@ -920,8 +920,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -948,7 +948,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -959,33 +959,33 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Operador);
+                sp.parametros.add(pCve_Operador);
 
-                clsCnn.parametros.add(pId_Fol_Tarima);
+                sp.parametros.add(pId_Fol_Tarima);
 
                 // The bar code is a decimal rather than an int, so long codes fit. A 13-digit code
                 // such as 7501234567890 is far beyond int's limit of 2,147,483,647.
-                clsCnn.parametros.add(pNum_CodBarra);
+                sp.parametros.add(pNum_CodBarra);
 
-                clsCnn.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pId_Num_Localidad);
 
-                clsCnn.parametros.add(pId_Num_SKU);
+                sp.parametros.add(pId_Num_SKU);
 
-                clsCnn.parametros.add(pCant_Empaque);
+                sp.parametros.add(pCant_Empaque);
 
 
-                ds = clsCnn.exec("emu_InvGenerarTarima_pUP ");
+                ds = sp.exec("emu_InvGenerarTarima_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
                 cnn.Close();
 
@@ -1004,8 +1004,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
@@ -1034,7 +1034,7 @@ namespace wmsProPlus
 
             SqlConnection cnn = new SqlConnection();
 
-            clsStoredProcedure clsCnn = new clsStoredProcedure(cnn);
+            clsStoredProcedure sp = new clsStoredProcedure(cnn);
             Cipher cipher = new Cipher();
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
@@ -1045,41 +1045,41 @@ namespace wmsProPlus
             {
                 cnn.ConnectionString = lcnn;
 
-                clsCnn.reset();
+                sp.reset();
 
-                clsCnn.parametros.add(Id_Usuario);
+                sp.parametros.add(Id_Usuario);
 
-                clsCnn.parametros.add(pCve_Operacion);
+                sp.parametros.add(pCve_Operacion);
 
-                clsCnn.parametros.add(pId_Fol_Inv);
+                sp.parametros.add(pId_Fol_Inv);
 
-                clsCnn.parametros.add(pStipo_Inv);
+                sp.parametros.add(pStipo_Inv);
 
-                clsCnn.parametros.add(pId_Num_Localidad);
+                sp.parametros.add(pId_Num_Localidad);
 
-                clsCnn.parametros.add(pId_Fol_Tarima);
+                sp.parametros.add(pId_Fol_Tarima);
 
                 // pEs_Picking is an int flag passed through as is. Its meaning for each value is
                 // defined by the procedure.
-                clsCnn.parametros.add(pEs_Picking);
+                sp.parametros.add(pEs_Picking);
 
 
-                clsCnn.parametros.add(pId_Num_SKU);
+                sp.parametros.add(pId_Num_SKU);
 
                 // The package count is sent last, after the SKU, as the procedure's positional
                 // order requires.
-                clsCnn.parametros.add(pCant_Empaques);
+                sp.parametros.add(pCant_Empaques);
 
 
-                ds = clsCnn.exec("emu_ProcesoTomaInventario_pUP ");
+                ds = sp.exec("emu_ProcesoTomaInventario_pUP ");
 
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql);
+                                                Forma_Base, sp.sql);
 
 
-                GrabaTrace(pUsuario, clsCnn.sql, 1);
+                GrabaTrace(pUsuario, sp.sql, 1);
 
 
                 cnn.Close();
@@ -1099,8 +1099,8 @@ namespace wmsProPlus
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave,
                                                 pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion,
-                                                Forma_Base, clsCnn.sql, true, lresultado);
-                GrabaTrace(pUsuario, clsCnn.sql, 1, true, lresultado);
+                                                Forma_Base, sp.sql, true, lresultado);
+                GrabaTrace(pUsuario, sp.sql, 1, true, lresultado);
                 GrabaError(lresultado);
 
                 return lresultado;
