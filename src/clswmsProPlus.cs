@@ -18,7 +18,6 @@ namespace wmsProPlus
 
             Cipher cipher = new Cipher();
 
-            string cEncriptar = Encriptar;
             string cContrasena = cipher.Decrypt(lclave_log);
             string lmensajeaux = string.Empty;
             SqlConnection Conn = new SqlConnection();
@@ -27,7 +26,7 @@ namespace wmsProPlus
             string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=True; TrustServerCertificate=False";
             int lBit_Encriptar = 0;
 
-            if (cEncriptar == "SI")
+            if (Encriptar == "SI")
             {
                 pComando = cipher.Encrypt(pComando);
                 lBit_Encriptar = 1;
@@ -69,7 +68,6 @@ namespace wmsProPlus
 
             Cipher cipher = new Cipher();
 
-            string cEncriptar = Encriptar;
             string cContrasena = cipher.Decrypt(lclave_log);
             string lmensajeaux = string.Empty;
             SqlConnection Conn = new SqlConnection();
@@ -78,7 +76,7 @@ namespace wmsProPlus
             string ConnectionString = "server=" + servidor + ";database=" + basedatos + ";uid=" + lusuario_log + ";pwd=" + cContrasena + ";Encrypt=True; TrustServerCertificate=False";
             int lBit_Encriptar = 0;
 
-            if (cEncriptar == "SI")
+            if (Encriptar == "SI")
             {
                 pComando = cipher.Encrypt(pComando);
                 lBit_Encriptar = 1;
@@ -172,7 +170,7 @@ namespace wmsProPlus
 
                     try
                     {
-                        StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
+                        StreamWriter Trace = new StreamWriter(lFile_Trace, true);
                         string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                         string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", lComando, "-->", Grabacion);
                         Trace.WriteLine(lGrabar);
@@ -190,7 +188,7 @@ namespace wmsProPlus
                 {
                     string lFile_Trace;
                     lFile_Trace = ruta_archivos + archivo_error;
-                    StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
+                    StreamWriter Trace = new StreamWriter(lFile_Trace, true);
                     string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                     string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", ex.Message, "-->", Grabacion);
                     Trace.WriteLine(lGrabar);
@@ -229,7 +227,7 @@ namespace wmsProPlus
 
                     try
                     {
-                        StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
+                        StreamWriter Trace = new StreamWriter(lFile_Trace, true);
                         string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                         string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", lComando, "-->", Grabacion);
                         Trace.WriteLine(lGrabar);
@@ -247,7 +245,7 @@ namespace wmsProPlus
                 {
                     string lFile_Trace;
                     lFile_Trace = ruta_archivos + archivo_error;
-                    StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
+                    StreamWriter Trace = new StreamWriter(lFile_Trace, true);
                     string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                     string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", ex.Message, "-->", Grabacion);
                     Trace.WriteLine(lGrabar);
@@ -285,7 +283,7 @@ namespace wmsProPlus
 
                     try
                     {
-                        StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
+                        StreamWriter Trace = new StreamWriter(lFile_Trace, true);
                         Trace.WriteLine(string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}" + "\t" + "{1}", DateTime.Now, pError));
                         Trace.Close();
                         Trace = null;
@@ -301,7 +299,7 @@ namespace wmsProPlus
                 {
                     string lFile_Trace;
                     lFile_Trace = ruta_archivos + archivo_error;
-                    StreamWriter Trace = new StreamWriter(lFile_Trace.ToString(), true);
+                    StreamWriter Trace = new StreamWriter(lFile_Trace, true);
                     string Grabacion = string.Format("{0:dd}/{0:MM}/{0:yyyy} {0:HH}:{0:mm}:{0:ss}", DateTime.Now);
                     string lGrabar = string.Format("{0}\t\t{1}\t\t{2}", ex.Message, "-->", Grabacion);
                     Trace.WriteLine(lGrabar);

@@ -82,7 +82,7 @@ namespace wmsProPlus
             {
                 // Only the exception message is kept; the exception type and stack trace are lost.
                 // The "ERROR[" prefix and the closing "]" are what callers test for.
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 // The state check avoids closing a connection that was never opened, for example
                 // when exec failed before opening it.
                 if (cn.State == ConnectionState.Open)
@@ -145,7 +145,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 // Logged with the failure flag, the same as in the pallet search.
@@ -208,7 +208,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -260,7 +260,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -312,7 +312,7 @@ namespace wmsProPlus
             catch (Exception ex)
             {
                 // Same error format as the other methods.
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
 
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
@@ -371,7 +371,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -447,7 +447,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -508,7 +508,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -563,7 +563,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
 
                 // Same error handling as every other method.
                 if (cn.State == ConnectionState.Open)
@@ -619,7 +619,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -671,7 +671,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -729,7 +729,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -784,7 +784,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -835,7 +835,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 if (cn.State == ConnectionState.Open)
                     cn.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp.sql, true, lmensajeError);
@@ -889,7 +889,7 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                lmensajeError = "ERROR[" + ex.Message.ToString() + "]";
+                lmensajeError = "ERROR[" + ex.Message + "]";
                 // The state check is needed here as well, because the connection may never have
                 // been opened.
                 if (cn.State == ConnectionState.Open)

@@ -82,7 +82,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -121,7 +121,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 // The error log gets the same text the caller receives.
                 GrabaError(lcError);
@@ -172,7 +172,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -202,7 +202,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -249,7 +249,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -278,7 +278,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -324,7 +324,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -353,7 +353,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -405,7 +405,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -434,7 +434,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -482,7 +482,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -511,7 +511,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -561,7 +561,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -590,7 +590,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -638,7 +638,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -667,7 +667,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -714,7 +714,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -743,7 +743,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -789,7 +789,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -818,7 +818,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -864,7 +864,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -893,7 +893,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -947,7 +947,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -976,7 +976,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -1024,7 +1024,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -1053,7 +1053,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
@@ -1125,7 +1125,7 @@ namespace wmsProPlus
 
 
 
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 Graba_Sesion_Trace(
                     Id_Usuario,
                     pAmbiente,
@@ -1154,7 +1154,7 @@ namespace wmsProPlus
                     pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base,
                      lSP.sql, true, lcError
                     );
-                //  Task 1: Graba Traceo de SP's y funciones utilizados por el Sistema
+                //  Graba Traceo de SP's y funciones utilizados por el Sistema
                 GrabaTrace(pUsuario, lSP.sql, 1, true, lcError);
                 GrabaError(lcError);
                 return lcError;
