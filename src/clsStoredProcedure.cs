@@ -136,7 +136,7 @@ public class clsStoredProcedure : IDisposable
 		
 		foreach(DataTable dt in ods.Tables)
 		{
-			int threshold = dt.Columns.Count;
+			int columnas = dt.Columns.Count;
 			sb.AppendFormat("<{0:s} r=\"{1:d}\"", dt.TableName,dt.Rows.Count );
 			sb.Append(">");
 			int i=0;
@@ -144,7 +144,7 @@ public class clsStoredProcedure : IDisposable
 			{
 
 				sb.AppendFormat("<r{0:d}", ++i);
-				for(int j=0; j< threshold;j++)
+				for(int j=0; j< columnas;j++)
 				{
 					string val = dr[j].ToString();
 					val = val.Replace("&","&amp;");

@@ -81,11 +81,11 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
                 // Callers tell errors from results only by this prefix: an exception whose message
                 // is Timeout expired comes back as ERROR[Timeout expired] instead of JSON.
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 // Keeps a connection opened by exec from staying open when exec or a trace call
                 // throws.
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
@@ -136,9 +136,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -185,9 +185,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -235,9 +235,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -287,9 +287,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -344,9 +344,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -395,9 +395,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -443,9 +443,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -489,9 +489,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -535,9 +535,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -576,9 +576,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -626,9 +626,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -669,9 +669,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
@@ -715,9 +715,9 @@ namespace wmsProPlus
                 //Retornar el Result en String
                 return result;
             }
-            catch (Exception pNH)
+            catch (Exception ex)
             {
-                lresult = "ERROR[" + pNH.Message + "]";
+                lresult = "ERROR[" + ex.Message + "]";
                 if (lconexion.State == ConnectionState.Open) lconexion.Close();
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, loSQL.sql, true, lresult);
                 GrabaTrace(pUsuario, loSQL.sql, 1, true, lresult);
