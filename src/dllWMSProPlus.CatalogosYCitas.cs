@@ -23,7 +23,7 @@ namespace wmsProPlus
         /// </summary>
         public String Catalogo_Alm(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, string pCve_Operacion, string pDesc_Alm, string pAbrev_Alm, Int32 pId_Cnsc_Alm)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -73,19 +73,19 @@ namespace wmsProPlus
                 // The exception message is wrapped as is. A message that itself contains "]" will
                 // still be enclosed by the final bracket, so parsers should take the text between
                 // the first "[" and the last "]".
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 // The connection may never have been opened if the failure came before or during
                 // exec, so it is closed only when it is actually open.
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
                 // The failure path logs to three places: the session trace, the user trace, and
-                // the error log. All three receive the same tExito text.
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
+                // the error log. All three receive the same lError text.
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
                 // No exception is rethrown, so the caller's only sign of failure is this string.
-                return tExito;
+                return lError;
             }
         }
 
@@ -96,7 +96,7 @@ namespace wmsProPlus
         /// </summary>
         public String Catalogo_Pasillo(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, String pCve_Operacion, Int32 pId_Cnsc_Alm, string pCve_Pas, Int32 pId_Num_Pasillo)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -128,14 +128,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -146,7 +146,7 @@ namespace wmsProPlus
         /// </summary>
         public String Catalogo_Lado(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, String pCve_Operacion, Int32 pId_Num_Pasillo, string pCve_Lado, Int32 pCant_Fondos, decimal pPeso_Max, decimal pCant_Tarimas, Int32 pCant_Pza, Int32 pCant_Emp, Int32 pStipo_Manejo, Int32 pNiv_MaxPicking, Int32 pNiv_MaxReserva, Int32 pId_Cnsc_Lado, Int32 pId_Num_TipoClasificacion, Int32 pBit_CodigoMultiple)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -192,14 +192,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -208,7 +208,7 @@ namespace wmsProPlus
         /// </summary>
         public String cat_Impresora_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, String pCve_Operacion, string pPath_Impresora, Int32 pId_Num_Impresora )
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -240,14 +240,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -257,7 +257,7 @@ namespace wmsProPlus
         /// </summary>
         public String cat_Transportista_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, String pCve_Operacion, Int32 pId_Num_Prov, string pId_Cve_Tpta)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -288,14 +288,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -305,7 +305,7 @@ namespace wmsProPlus
         /// </summary>
         public String cat_Proveedor_Paqueteria_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, String pCve_Operacion, Int32 pId_Num_Prov, string pId_Cve_ProvPaq)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -336,14 +336,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -353,7 +353,7 @@ namespace wmsProPlus
         /// </summary>
         public String cat_Unidad_Transporte_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, String pCve_Operacion, Int32 pId_Cnsc_TipoTpte, string pNum_Unidad, string pPlacas, string pNum_Caja, Int32 pId_Unidad_Tpte)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -387,14 +387,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
         #endregion Catalogos
@@ -406,7 +406,7 @@ namespace wmsProPlus
         /// </summary>
         public String ConsultarCitasFinalizadas_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -435,14 +435,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
         #endregion Muelles
@@ -455,7 +455,7 @@ namespace wmsProPlus
         /// </summary>
         public String AsignacionAndenCita_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, Int32 pId_Num_Cita, Int32 pId_Num_Localidad)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
@@ -479,21 +479,21 @@ namespace wmsProPlus
 
                 pConn.Close();
 
-                // tExito is still empty at this point, so an empty string means the dock
+                // lError is still empty at this point, so an empty string means the dock
                 // assignment ran without an exception.
-                return tExito;
+                return lError;
 
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
         #endregion CitasRecepcion
@@ -504,7 +504,7 @@ namespace wmsProPlus
         /// </summary>
         public String AvanceReciboCita_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -533,14 +533,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -550,7 +550,7 @@ namespace wmsProPlus
         /// </summary>
         public String CancelarTarimaRecibo_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, Int32 pId_Fol_TarimaRecibo)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
@@ -572,19 +572,19 @@ namespace wmsProPlus
 
                 pConn.Close();
 
-                return tExito;
+                return lError;
 
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -594,7 +594,7 @@ namespace wmsProPlus
         /// </summary>
         public String ConsultarCitasFinalizadasRecibo_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -623,14 +623,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -640,7 +640,7 @@ namespace wmsProPlus
         /// </summary>
         public String ReAbrirCitaRecibo_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, Int32 pId_Num_Cita)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
@@ -661,19 +661,19 @@ namespace wmsProPlus
 
                 pConn.Close();
 
-                return tExito;
+                return lError;
 
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -683,7 +683,7 @@ namespace wmsProPlus
         /// </summary>
         public String ga_GeneraAcuse_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, Int32 pId_Num_Cita)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
             Security.Cipher cipher = new Security.Cipher();
@@ -706,19 +706,19 @@ namespace wmsProPlus
 
                 pConn.Close();
 
-                return tExito;
+                return lError;
 
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
 
@@ -729,7 +729,7 @@ namespace wmsProPlus
         /// </summary>
         public String ConsultarAcuseRecibo_pUP(Int32 Id_Usuario, Int32 pAmbiente, string pUsuario, string pClave, Int32 pId_Num_Aplicacion, string pNom_Equipo, Int32 Id_Num_cnxSesion, string Forma_Base, Int32 pId_Num_Cita)
         {
-            string tExito = string.Empty;
+            string lError = string.Empty;
             DataSet pDs = new DataSet();
             SqlConnection pConn = new SqlConnection();
             clsStoredProcedure pProc = new clsStoredProcedure(pConn);
@@ -761,14 +761,14 @@ namespace wmsProPlus
             }
             catch (Exception ex)
             {
-                tExito = "ERROR[" + ex.Message + "]";
+                lError = "ERROR[" + ex.Message + "]";
                 if (pConn.State == System.Data.ConnectionState.Open)
                     pConn.Close();
 
-                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, tExito);
-                GrabaTrace(pUsuario, pProc.sql, 1, true, tExito);
-                GrabaError(tExito);
-                return tExito;
+                Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, pProc.sql, true, lError);
+                GrabaTrace(pUsuario, pProc.sql, 1, true, lError);
+                GrabaError(lError);
+                return lError;
             }
         }
         #endregion CitaRecibo

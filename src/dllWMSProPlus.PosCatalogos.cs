@@ -27,11 +27,11 @@ namespace wmsProPlus
             // Encrypt=True makes the driver require an encrypted channel. If the server cannot
             // provide one, the failure surfaces when the connection opens and is returned as an
             // ERROR string.
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
                 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 // reset() comes before any parameter is added, so values from an earlier use of
                 // this helper cannot leak into this call.
                 cSQLSTP.reset();
@@ -94,11 +94,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 // The operation code goes second, right after the user id. The list method further
@@ -152,11 +152,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pCve_Operacion);
@@ -234,10 +234,10 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 // GetXml returns the whole DataSet as XML, including table and column names, so
                 // the procedure's XML parsing depends on those names. A null poDS throws here,
                 // before any database call.
@@ -293,11 +293,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pCve_Operacion);
@@ -353,11 +353,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pCve_Operacion);
@@ -406,11 +406,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 // "L" takes the operation-code position, matching the second add call in
@@ -469,11 +469,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pCve_Operacion);
@@ -528,11 +528,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pCve_Operacion);
@@ -578,11 +578,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pId_SesionPOS);
@@ -625,11 +625,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pId_SesionPOS);
@@ -674,11 +674,11 @@ namespace wmsProPlus
             clsStoredProcedure cSQLSTP = new clsStoredProcedure(SQLConnect);
             Security.Cipher cDLL_Desen = new Security.Cipher();
             string cClave_log_desempaquetada = cDLL_Desen.Decrypt(lclave_log);
-            string conn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + cClave_log_desempaquetada + ";Encrypt=True";
             try
             {
 
-                SQLConnect.ConnectionString = conn;
+                SQLConnect.ConnectionString = connectionString;
                 cSQLSTP.reset();
                 cSQLSTP.parametros.add(Id_Usuario);
                 cSQLSTP.parametros.add(pId_SesionPOS);

@@ -41,12 +41,12 @@ namespace wmsProPlus
 
             // The connection string is rebuilt from the class-level server, database and login
             // fields each time, so changes to those fields apply to the next call.
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
             // Encrypt=True with TrustServerCertificate=False makes the client validate the server
             // certificate. A server whose certificate does not validate fails here and comes back
             // as an ERROR string.
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -54,7 +54,7 @@ namespace wmsProPlus
 
                 // From here on, any exception, including a connection failure, goes through the
                 // catch path and is logged.
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 // The line items go to the procedure as the DataSet's XML text. A null poDS throws
                 // here and ends in the catch block.
@@ -147,9 +147,9 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
 
@@ -157,7 +157,7 @@ namespace wmsProPlus
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -227,15 +227,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -304,15 +304,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -381,15 +381,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -461,15 +461,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -538,15 +538,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -617,15 +617,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -693,15 +693,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -768,15 +768,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -843,15 +843,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -921,15 +921,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -1002,15 +1002,15 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
             {
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 
@@ -1086,9 +1086,9 @@ namespace wmsProPlus
             Cipher cipher = new Cipher();
             string lClave = cipher.Decrypt(lclave_log);
 
-            string vs = "server=" + lservidor + ";database=" + lbasedatos;
-            vs += ";uid=" + lusuario_log + ";pwd=" + lClave;
-            vs += ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos;
+            connectionString += ";uid=" + lusuario_log + ";pwd=" + lClave;
+            connectionString += ";Encrypt=True; TrustServerCertificate=False";
 
 
             try
@@ -1098,7 +1098,7 @@ namespace wmsProPlus
                 poDataXML = poDS.GetXml();
 
 
-                lConn.ConnectionString = vs;
+                lConn.ConnectionString = connectionString;
 
                 lSP.reset();
 

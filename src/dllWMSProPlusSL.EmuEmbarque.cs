@@ -44,13 +44,13 @@ namespace wmsProPlus
             // logs.
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
                 // The connection string is set inside the try, so a malformed value fails here and
                 // goes through the same error path as a failing procedure.
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
                 // reset clears the parameters and SQL text left by an earlier call on this helper.
                 // Without it the previous values would be sent again ahead of the new ones.
                 sp.reset();
@@ -145,11 +145,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -223,11 +223,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
  try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -297,11 +297,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -381,11 +381,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -464,11 +464,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -552,11 +552,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -632,11 +632,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -714,11 +714,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -792,11 +792,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -876,11 +876,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -953,11 +953,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 
@@ -1039,11 +1039,11 @@ namespace wmsProPlus
             string lclave = string.Empty;
             lclave = cipher.Decrypt(lclave_log);
 
-            string lcnn = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + lclave + ";Encrypt=True; TrustServerCertificate=False";
 
             try
             {
-                cnn.ConnectionString = lcnn;
+                cnn.ConnectionString = connectionString;
 
                 sp.reset();
 

@@ -31,12 +31,12 @@ namespace wmsProPlus
             // The string is rebuilt on every call from lservidor, lbasedatos, lusuario_log and the
             // decrypted lclave_log, so a change to those fields takes effect on the next call
             // without any other step.
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
                 // The connection string is parsed when it is assigned, so a malformed value fails
                 // here, inside the try, and comes back as ERROR text.
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 // Only Id_Usuario and the trailing arguments reach the procedure. pAmbiente,
                 // pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion and
@@ -91,10 +91,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -133,10 +133,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -180,10 +180,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -224,10 +224,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -271,10 +271,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -321,10 +321,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -366,10 +366,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -412,10 +412,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -462,10 +462,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -506,10 +506,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -551,10 +551,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -597,10 +597,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -648,10 +648,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
@@ -702,10 +702,10 @@ namespace wmsProPlus
             clsStoredProcedure cStoredProcedure = new clsStoredProcedure(cnn);
             Security.Cipher cDec2 = new Security.Cipher();
             string clave = cDec2.Decrypt(lclave_log);
-            string cnx = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
+            string connectionString = "server=" + lservidor + ";database=" + lbasedatos + ";uid=" + lusuario_log + ";pwd=" + clave + ";Encrypt=True; TrustServerCertificate=False";
             try
             {
-                cnn.ConnectionString = cnx;
+                cnn.ConnectionString = connectionString;
                 cStoredProcedure.reset();
                 cStoredProcedure.parametros.add(Id_Usuario);
 
