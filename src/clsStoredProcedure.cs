@@ -258,6 +258,13 @@ public class clsStoredProcedure : IDisposable
 			List.Add("NULL");
 		}
 
+		// Replaces the value at posicion, if it was added, with a mask, so traces do not show it.
+		public void oculta(int posicion)
+		{
+			if(Count > posicion)
+				List[posicion] = "'*****'";
+		}
+
 		public void add(double numero)
 		{
 			List.Add(numero.ToString(new CultureInfo("en-US")));

@@ -511,7 +511,7 @@ namespace wmsProPlus
                 SP.parametros.add(pId_Num_Destino);
                 SP.parametros.add(pId_Usuario);
                 ds = SP.exec("cat_Usuario_pUP");
-                ((System.Collections.IList)SP.parametros)[6] = "'*****'";
+                SP.parametros.oculta(6);
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, SP.sql);
                 GrabaTrace(pUsuario, SP.sql, 1);
                 cnx.Close();
@@ -524,7 +524,7 @@ namespace wmsProPlus
                 lerrores = "ERROR[" + ex.Message + "]";
                 if (cnx.State == ConnectionState.Open)
                     cnx.Close();
-                if (SP.parametros.Count > 6) ((System.Collections.IList)SP.parametros)[6] = "'*****'";
+                SP.parametros.oculta(6);
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, SP.sql, true, lerrores);
                 GrabaTrace(pUsuario, SP.sql, 1, true, lerrores);
                 GrabaError(lerrores);

@@ -534,7 +534,7 @@ namespace wmsProPlus
 
                 // This procedure name has no trailing space, unlike most others in this file.
                 dsRegistro = sp_eq.exec("apActualizacionSistema_pUP");
-                ((System.Collections.IList)sp_eq.parametros)[6] = "'*****'";
+                sp_eq.parametros.oculta(6);
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp_eq.sql);
                 GrabaTrace(pUsuario, sp_eq.sql, 1);
@@ -553,7 +553,7 @@ namespace wmsProPlus
 
                 if (cnxSql.State == ConnectionState.Open)
                     cnxSql.Close();
-                if (sp_eq.parametros.Count > 6) ((System.Collections.IList)sp_eq.parametros)[6] = "'*****'";
+                sp_eq.parametros.oculta(6);
 
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, sp_eq.sql, true, lError);
                 GrabaTrace(pUsuario, sp_eq.sql, 1, true, lError);

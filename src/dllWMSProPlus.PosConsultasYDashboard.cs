@@ -533,7 +533,7 @@ namespace wmsProPlus
                 cspexec.parametros.add(pClaveLogin);
 
                 rsdataset = cspexec.exec("AdministracionLogines_pUP");
-                ((System.Collections.IList)cspexec.parametros)[2] = "'*****'";
+                cspexec.parametros.oculta(2);
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, cspexec.sql);
                 GrabaTrace(pUsuario, cspexec.sql, 1);
                 cnn.Close();
@@ -544,7 +544,7 @@ namespace wmsProPlus
             {
                 cerror = "ERROR[" + ex.Message + "]";
                 if (cnn.State == ConnectionState.Open) cnn.Close();
-                if (cspexec.parametros.Count > 2) ((System.Collections.IList)cspexec.parametros)[2] = "'*****'";
+                cspexec.parametros.oculta(2);
                 Graba_Sesion_Trace(Id_Usuario, pAmbiente, pUsuario, pClave, pId_Num_Aplicacion, pNom_Equipo, Id_Num_cnxSesion, Forma_Base, cspexec.sql, true, cerror);
                 GrabaTrace(pUsuario, cspexec.sql, 1, true, cerror);
                 GrabaError(cerror);
